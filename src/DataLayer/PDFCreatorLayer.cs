@@ -255,9 +255,9 @@ namespace Sellerex.DataLayer
                 obj.RevHistory = new RevisonHistory();
                 obj.RevHistory.CH = new List<ChangeHistory>();
                 obj.RevHistory.PC = new List<PendingChanges>();
-                if (System.IO.File.Exists(@"" + Data.folderPath + "" + Data.MFR_NO + "\\ChangeHistory.json"))
+                if (System.IO.File.Exists(@"" + Data.folderPath + "" + Data.MFR_NO + "/ChangeHistory.json"))
                 {
-                    dynamic ChangeHistoryMFR = JsonConvert.DeserializeObject(System.IO.File.ReadAllText(@"" + Data.folderPath + "" + Data.MFR_NO + "\\ChangeHistory.json"));
+                    dynamic ChangeHistoryMFR = JsonConvert.DeserializeObject(System.IO.File.ReadAllText(@"" + Data.folderPath + "" + Data.MFR_NO + "/ChangeHistory.json"));
                     foreach (var i in ChangeHistoryMFR)
                     {
                         if (i.Name == "ChangeHistory")
@@ -292,9 +292,9 @@ namespace Sellerex.DataLayer
                 }
 
 
-                if (System.IO.File.Exists(@"" + Data.folderPath + "" + Data.MFR_NO + "\\Workflow.json"))
+                if (System.IO.File.Exists(@"" + Data.folderPath + "" + Data.MFR_NO + "/Workflow.json"))
                 {
-                    JObject workFlowJson = (JObject)JsonConvert.DeserializeObject(System.IO.File.ReadAllText(@"" + Data.folderPath + "" + Data.MFR_NO + "\\Workflow.json"));
+                    JObject workFlowJson = (JObject)JsonConvert.DeserializeObject(System.IO.File.ReadAllText(@"" + Data.folderPath + "" + Data.MFR_NO + "/Workflow.json"));
                     List<Workflow> wft = new List<Workflow>();
                     foreach (var item in workFlowJson)
                     {

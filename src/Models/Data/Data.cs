@@ -2239,7 +2239,7 @@ namespace Sellerex.DataLayer
                 strMessage = sr.ReadToEnd();
             }
 
-            List<Material> lstData2 = JsonConvert.DeserializeObject<List<Material>>(strMessage);
+            List<OutputListAdd> lstData2 = JsonConvert.DeserializeObject<List<OutputListAdd>>(strMessage);
             lstData2 = lstData2.Where(data => (data.Number.ToLower().IndexOf(searchParam) > -1) || (data.Name.ToLower().IndexOf(searchParam) > -1)).ToList();
             strMessage = JsonConvert.SerializeObject(lstData2);
             return strMessage;
@@ -2281,7 +2281,7 @@ namespace Sellerex.DataLayer
             try
             {
                 AgileProductInfo apInfo = null;
-                apInfo = JsonConvert.DeserializeObject<AgileProductInfo>(System.IO.File.ReadAllText(folderPath + MFR_NO + "\\details_info.json"));
+                apInfo = JsonConvert.DeserializeObject<AgileProductInfo>(System.IO.File.ReadAllText(folderPath + MFR_NO + "/details_info.json"));
                 if (apInfo != null)
                 {
                     XmlDocument xmlDoc = new XmlDocument();
@@ -2362,7 +2362,7 @@ namespace Sellerex.DataLayer
             {
                 Logger.writeException(ex.Message, ex.StackTrace, "");
                 throw new FileNotFoundException(
-                            folderPath + MFR_NO + "\\details_info.json",
+                            folderPath + MFR_NO + "/details_info.json",
                             ex);
             }
         }

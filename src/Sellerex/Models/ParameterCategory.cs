@@ -40,6 +40,20 @@ namespace Sellerex.Models
         public QtyBatch QtBatch { get; set; }
         public QtyUnit QTUnit { get; set; }
     }
+    public class Parameter
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string Value { get; set; }
+        public string Target { get; set; }
+        public string Min { get; set; }
+        public string Max { get; set; }
+        public string UOM { get; set; }
+        public string VType { get; set; }
+        public string VTypeSelected { get; set; }
+        public bool InProcessControl { get; set; }
+    }
     public class Equipment
     {
         public string Name { get; set; }
@@ -110,6 +124,22 @@ namespace Sellerex.Models
     public class ParentXML
     {
         public  List<XMLData> parentXML = new List<XMLData>();
+    }
+
+    public class XMLData
+    {
+        public string id { get; set; }
+        public string text { get; set; }
+        public string parent { get; set; }
+        public string name { get; set; }
+        public string node_name { get; set; }
+        public string icon { get; set; }
+    }
+
+    public class CreateNode
+    {
+        public string id { get; set; }
+        public string node_name { get; set; }
     }
 
     public class Results

@@ -67,6 +67,11 @@ namespace Sellerex.Models
         public List<SpecialInstruction> SIlist { get; set; }
 
     }
+    public class SpecialInstruction
+    {
+        public string Id { get; set; }
+        public string Text { get; set; }
+    }
     public class Remarks
     {
         public string Name { get; set; }

@@ -19,7 +19,7 @@ namespace Sellerex.DataLayer
             FolderName = FolderName.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries)[0];
             PDFViewer pDFViewer = new PDFViewer();
             AgileProductInfo productObj = null;
-            productObj = JsonConvert.DeserializeObject<AgileProductInfo>(File.ReadAllText(content + FolderName + "\\details_info.json"));
+            productObj = JsonConvert.DeserializeObject<AgileProductInfo>(File.ReadAllText(content + FolderName + "/details_info.json"));
             Byte[] bytes = null;
             if (productObj.Status != "Complete")
             {

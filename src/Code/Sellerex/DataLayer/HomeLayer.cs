@@ -289,7 +289,7 @@ namespace Sellerex.DataLayer
                                     case "BatchSize":
 
                                         AgileProductInfo _details = null;
-                                        _details = JsonConvert.DeserializeObject<AgileProductInfo>(File.ReadAllText(Data.folderPath + Data.MFR_NO + "\\details_info.json"));
+                                        _details = JsonConvert.DeserializeObject<AgileProductInfo>(File.ReadAllText(Data.folderPath + Data.MFR_NO + "/details_info.json"));
                                         var batchValue = Data.checkAttribute(item.Attributes["Value"]).Trim().Split(' ').FirstOrDefault();
                                         var Uom = _details.UOM;
 

@@ -1,5 +1,3 @@
-using Sellerex.Models.Services;
-using Sellerex.Services;
 using System;
 using System.Web;
 

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using System.Web;
 using System.Xml.Linq;
 using System.Collections;
-using Sellerex.Common;
 using System.Web.Mvc;
 using System.Threading.Tasks;
 using System.Configuration;
@@ -717,7 +716,7 @@ namespace Sellerex.DataLayer
                         if (xnode1.Name == "ProcessDetails")
                         {
                             xnode1.InnerText = xprocInfo.textBx1;
-                            var checkProcessID = Sellerex.Common.Common.ExtractFromString(xnode1.InnerText != null && xnode1.InnerText != string.Empty ? HttpUtility.HtmlEncode((xprocInfo.textBx1.Replace("\r\n", "<br>"))) : "");
+                            var checkProcessID = Data.ExtractFromString(xnode1.InnerText != null && xnode1.InnerText != string.Empty ? HttpUtility.HtmlEncode((xprocInfo.textBx1.Replace("\r\n", "<br>"))) : "");
                             if (checkProcessID == "Failure")
                             {
                                 found = true;
