@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts Sellerex on http://127.0.0.1:$PORT/ (default 8080): nginx in front of Debian's mono-fastcgi-server4,
-# with the stand-ins in stubs/ beside it. Builds first if needed. Data folders are under data/ (see src/Web.config).
+# with the stand-ins in stubs/ (Agile integration server, BizTalk service) beside it. Builds first if needed. Data folders are under data/ (see src/Web.config).
 #   ./start.sh        start (stops an earlier start first)
 #   ./start.sh stop   stop what it started
 set -euo pipefail
@@ -8,6 +8,8 @@ cd "$(dirname "$0")"
 ROOT=$PWD
 PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
+AGILE_PORT=${AGILE_PORT:-8091}      # must match AgileServer in src/Web.config; 0 leaves the stand-in off
+BIZTALK_PORT=${BIZTALK_PORT:-8092}  # must match the BizTalk endpoint in src/Web.config; 0 leaves it off
 RUN=$ROOT/data/run
 
 stop() {
@@ -22,6 +24,9 @@ stop
 
 if [ ! -f src/bin/Sellerex.dll ] || [ -n "$(find src -name '*.cs' -newer src/bin/Sellerex.dll)" ]; then
   dotnet build src/Sellerex.csproj -nologo -v q
+fi
+if [ ! -f stubs/bin/Debug/net10.0/Stubs.dll ] || [ -n "$(find stubs -name '*.cs' -newer stubs/bin/Debug/net10.0/Stubs.dll)" ]; then
+  dotnet build stubs/Stubs.csproj -nologo -v q
 fi
 
 mkdir -p data/mfr-edit data/mfr-view data/template data/json data/pdf-service data/biztalk data/logs "$RUN/tmp"
@@ -54,6 +59,8 @@ http {
 }
 CONF
 
+setsid dotnet stubs/bin/Debug/net10.0/Stubs.dll "$AGILE_PORT" "$BIZTALK_PORT" data > data/logs/stubs.log 2>&1 &
+echo $! > "$RUN/stubs.pid"
 setsid fastcgi-mono-server4 /applications=/:"$ROOT/src/" /socket=tcp:127.0.0.1:$FCGI_PORT > data/logs/fastcgi.log 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 nginx -c "$RUN/nginx.conf" -p "$RUN/" -e "$RUN/nginx-error.log"

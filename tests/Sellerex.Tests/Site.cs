@@ -12,7 +12,7 @@ namespace Sellerex.Tests
     // A browser's view of the running application (./start.sh): one session cookie, HTTP on loopback.
     public class Site
     {
-        public static readonly string Url = Environment.GetEnvironmentVariable("SELLEREX_URL") ?? "http://127.0.0.1:8080/";
+        public static readonly string Url = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("PORT") ?? "8080") + "/";
         public static readonly string Root = FindRoot();
         public static string Data(string folder) => Path.Combine(Root, "data", folder) + "/";
         public static string TestData(string file) => Path.Combine(AppContext.BaseDirectory, "TestData", file);
