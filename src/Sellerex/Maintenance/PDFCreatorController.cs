@@ -29,7 +29,7 @@ namespace Sellerex.Controllers
         [HttpGet]
         public ActionResult getPDF(string Folder)
         {
-            return RedirectToAction("getPDF", "PDFViewer", new { Folder = Folder });
+            return RedirectToAction("getPDF", "PDFViewer", new { FolderName = Folder });
         }
     }
 }
