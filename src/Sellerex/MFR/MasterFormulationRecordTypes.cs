@@ -45,8 +45,9 @@ namespace Sellerex.MFR
         public MasterFormulationRecordProductInformationManufacturingPlant[] ManufacturingPlant { get; set; }
     }
 
+    // Each item of ProductInformation holds a Name, a Description and a Value.
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationProductCode
+    public class MasterFormulationRecordProductInformationItem
     {
         [XmlAttributeAttribute()]
         public string Name { get; set; }
@@ -57,191 +58,41 @@ namespace Sellerex.MFR
     }
 
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationBatchSize
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationProductCode : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationProductName
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationBatchSize : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationProductDescription
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationProductName : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationLabelClaim
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationProductDescription : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationShelflife
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationLabelClaim : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationStorageCondition
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationShelflife : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationPrimaryPackaging
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationStorageCondition : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationPharmacopoeialReference
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationPrimaryPackaging : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationCalculation
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationPharmacopoeialReference : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationPrecautions
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationCalculation : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationUtilities
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationPrecautions : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationAccessories
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationUtilities : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationProductSpecificInstructions
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationAccessories : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationRemarks
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationProductSpecificInstructions : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationHoldTimeRecomendation
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationRemarks : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationProposedYield
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
-
+    public class MasterFormulationRecordProductInformationHoldTimeRecomendation : MasterFormulationRecordProductInformationItem { }
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
-    public class MasterFormulationRecordProductInformationManufacturingPlant
-    {
-        [XmlAttributeAttribute()]
-        public string Name { get; set; }
-        [XmlAttributeAttribute()]
-        public string Description { get; set; }
-        [XmlAttributeAttribute()]
-        public string Value { get; set; }
-    }
+    public class MasterFormulationRecordProductInformationProposedYield : MasterFormulationRecordProductInformationItem { }
+    [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
+    public class MasterFormulationRecordProductInformationManufacturingPlant : MasterFormulationRecordProductInformationItem { }
 
     [XmlTypeAttribute(AnonymousType = true, Namespace = "http://sal.eai.biztalk/plm/mfrmprmasterdata/07/15")]
     public class MasterFormulationRecordInstruction
