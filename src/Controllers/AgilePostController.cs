@@ -8,9 +8,9 @@ namespace Sellerex.Controllers
     public class AgilePostController : Controller
     {
         [HttpPost]
-        public void Index(string MFR_NO, string UserName, string flag)
+        public ActionResult Index(string MFR_NO, string UserName, string flag)
         {
-            RedirectToAction("Index", new
+            return RedirectToAction("Index", "Home", new
             {
                 MFR_NO = MFR_NO,
                 UserName = UserName,

@@ -639,7 +639,7 @@ namespace Sellerex.DataLayer
                         }
 
                     }
-                    _PSStagId = 1;
+                    _PSStagId = _selNode.LastChild.SelectSingleNode("preceding::ManufacturingProcess[1]") != null ? Convert.ToInt32(_selNode.LastChild.SelectSingleNode("preceding::ManufacturingProcess[1]").Attributes["STAGE_ID"].Value) : 0;
                     if (_selNode.ChildNodes.Count > 1)
                     {
                         _PSStagId = Convert.ToInt32(_selNode.ChildNodes[_selNode.ChildNodes.Count - 2].Attributes["STAGE_ID"].Value);

@@ -91,7 +91,7 @@ namespace Sellerex.DataLayer
                             addEqp = new Equipment();
                             addEqp.Id = xnode2.Attributes["Id"] != null ? xnode2.Attributes["Id"].Value : "";
                             addEqp.Name = xnode2.Attributes["Name"] != null ? Data.htmlDecode(xnode2.Attributes["Name"].Value) : "";
-                            addEqp.EQNumber = xnode2.Attributes["EqNumber"] != null ? xnode2.Attributes["EqNumber"].Value : "";
+                            addEqp.EQNumber = xnode2.Attributes["EQNumber"] != null ? xnode2.Attributes["EQNumber"].Value : "";
                                 
                             rootNode.Eqps.Add(addEqp);
                         }
