@@ -123,7 +123,7 @@ namespace Sellerex.DataLayer
         {
             get
             {
-                return (bool)HttpContext.Current.Session["ViewMode"];
+                return HttpContext.Current.Session["ViewMode"] == null ? false : (bool)HttpContext.Current.Session["ViewMode"];
             }
             set { HttpContext.Current.Session["ViewMode"] = value; }
         }

@@ -58,10 +58,10 @@ namespace Sellerex.DataLayer
                     for (int iOuter = 0; iOuter < Node.ChildNodes.Count; iOuter--, iOuter++)
                     {
 
-                        XmlNode InnerNode = Node.ChildNodes[iOuter];
+                        XmlNode InnerNode = Node.ChildNodes[Node.ChildNodes.Count - 1];
                         for (int iInner = 0; iInner < InnerNode.ChildNodes.Count; iInner--, iInner++)
                         {
-                            deleteProcess(Node.ChildNodes[iOuter].ChildNodes[iInner].Attributes["PLM_STAGE_ID"].Value);
+                            deleteProcess(InnerNode.ChildNodes[InnerNode.ChildNodes.Count - 1].Attributes["PLM_STAGE_ID"].Value);
                         }
                         InnerNode.ParentNode.RemoveChild(InnerNode);
                     }
@@ -76,7 +76,7 @@ namespace Sellerex.DataLayer
                     }
                     for (int i = 0; i < Node.ChildNodes.Count; i--, i++)
                     {
-                        deleteProcess(Node.ChildNodes[i].Attributes["PLM_STAGE_ID"].Value);
+                        deleteProcess(Node.ChildNodes[Node.ChildNodes.Count - 1].Attributes["PLM_STAGE_ID"].Value);
 
                     }
                     GridNode.ParentNode.RemoveChild(GridNode);
@@ -372,6 +372,7 @@ namespace Sellerex.DataLayer
                     MoveOperation(PLM_STAGE_ID, Direction);
                 }
                 Data.convertXML();
+                renameProcess();
                 Result = "Success";
             }
             catch (Exception)
