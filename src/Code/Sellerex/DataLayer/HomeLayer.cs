@@ -639,7 +639,8 @@ namespace Sellerex.DataLayer
                         }
 
                     }
-                    _PSStagId = _selNode.LastChild.SelectSingleNode("preceding::ManufacturingProcess[1]") != null ? Convert.ToInt32(_selNode.LastChild.SelectSingleNode("preceding::ManufacturingProcess[1]").Attributes["STAGE_ID"].Value) : 0;
+                    XmlNode _prevProcess = _selNode.LastChild.SelectSingleNode("preceding::ManufacturingProcess[1]");
+                    _PSStagId = _prevProcess != null ? Convert.ToInt32(_prevProcess.Attributes["STAGE_ID"].Value) : 0;
                     if (_selNode.ChildNodes.Count > 1)
                     {
                         _PSStagId = Convert.ToInt32(_selNode.ChildNodes[_selNode.ChildNodes.Count - 2].Attributes["STAGE_ID"].Value);
