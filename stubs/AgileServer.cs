@@ -1,7 +1,8 @@
 // Stand-in for the Agile PLM integration server: answers UploadExcel, UploadPDF and PDFService.
 // UploadExcel and UploadPDF keep a copy of the MFR's MFR.xml or MFR.pdf (from <data>/mfr-edit/<MFR_NO>/) in
-// <data>/agile/<MFR_NO>/, the "uploaded" item; PDFService renders <data>/pdf-service/<Path>/MFR.html with its
-// header and footer into <FileName>_Draft.pdf there with wkhtmltopdf. Each answers "Success" or "Failure".
+// <data>/agile/<MFR_NO>/, the "uploaded" item; UploadPDF first renders that folder's MFR.html, with its header and
+// footer, into MFR.pdf there. PDFService renders <data>/pdf-service/<Path>/MFR.html with its header and footer into
+// <FileName>_Draft.pdf there. Both render with wkhtmltopdf. Each answers "Success" or "Failure".
 using System.Diagnostics;
 using System.Net;
 
@@ -25,8 +26,9 @@ static class AgileServer
     {
         if (string.IsNullOrEmpty(mfrNo) || Path.GetFileName(mfrNo) != mfrNo)
             return false;
-        string source = Path.Combine(data, "mfr-edit", mfrNo, file);
-        if (!File.Exists(source))
+        string folder = Path.Combine(data, "mfr-edit", mfrNo);
+        string source = Path.Combine(folder, file);
+        if (file == "MFR.pdf" ? !Render(folder, file) : !File.Exists(source))
             return false;
         string item = Path.Combine(data, "agile", mfrNo);
         Directory.CreateDirectory(item);
@@ -39,9 +41,15 @@ static class AgileServer
         if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(fileName) || Path.GetFileName(fileName) != fileName)
             return false;
         string folder = Path.GetFullPath(Path.Combine(serviceFolder, path));
-        if (!folder.StartsWith(Path.GetFullPath(serviceFolder) + Path.DirectorySeparatorChar) || !File.Exists(Path.Combine(folder, "MFR.html")))
+        return folder.StartsWith(Path.GetFullPath(serviceFolder) + Path.DirectorySeparatorChar) && Render(folder, fileName + "_Draft.pdf");
+    }
+
+    // Renders <folder>/MFR.html with MFR-Header.html and MFR-Footer.html into <folder>/<pdfName>.
+    static bool Render(string folder, string pdfName)
+    {
+        if (!File.Exists(Path.Combine(folder, "MFR.html")))
             return false;
-        string pdf = Path.Combine(folder, fileName + "_Draft.pdf");
+        string pdf = Path.Combine(folder, pdfName);
         File.Delete(pdf);
         var start = new ProcessStartInfo("wkhtmltopdf") { RedirectStandardError = true, RedirectStandardOutput = true };
         start.Environment["QT_QPA_PLATFORM"] = "offscreen";

@@ -24,6 +24,18 @@ namespace Sellerex.Tests
             return name;
         }
 
+        // Opens the MFR in the editor with the preview's ChangeHistory.json and Workflow.json, shows PDFCreator/Index and
+        // posts it to SaveHTML, as its "Save for PDF" form does; returns the page.
+        internal static async Task<string> SaveHtml(Site site, string mfrNo)
+        {
+            foreach (string file in Extras)
+                File.Copy(Site.TestData(file), Site.Data("mfr-edit") + mfrNo + "/" + file);
+            await site.Open(mfrNo);
+            string page = await site.Get("PDFCreator/Index");
+            await site.Post("PDFCreator/SaveHTML", ("htmlContent", JsonSerializer.Serialize(page)));
+            return page;
+        }
+
         [Fact]
         public async Task FinalSaveUploadDropsUnusedBomItemsAndUploadsTheMfr()
         {
@@ -47,18 +59,13 @@ namespace Sellerex.Tests
             var site = new Site();
             string mfrNo = Site.NewMfrFolder();
             string dir = Site.Data("mfr-edit") + mfrNo + "/";
-            foreach (string file in Extras)
-                File.Copy(Site.TestData(file), dir + file);
-            await site.Open(mfrNo);
 
-            string page = await site.Get("PDFCreator/Index");
+            string page = await SaveHtml(site, mfrNo);
             foreach (string text in new[] { "Domestic (India)", "Alu-PVC blister of 10 tablets<br>250 micron clear PVC film",
                                             "Ensure line clearance is obtained from IPQA", "Wet granulation", "Magnesium Stearate",
                                             "GRANULATION", "Sifting and Binder Preparation", "Sift 50.000 kg  Paracetamol IP",
                                             "EQ-1003 Rapid Mixer Granulator 150 L", "MCO-000245", "E. Authoriser" })
                 Assert.Contains(text, page);
-
-            await site.Post("PDFCreator/SaveHTML", ("htmlContent", JsonSerializer.Serialize(page)));
 
             string header = File.ReadAllText(dir + "MFR-Header.html"), footer = File.ReadAllText(dir + "MFR-Footer.html"), body = File.ReadAllText(dir + "MFR.html");
             Assert.Contains("Paracetamol Tablets IP 500 mg", header);

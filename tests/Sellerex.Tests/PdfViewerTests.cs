@@ -56,11 +56,10 @@ namespace Sellerex.Tests
             var site = new Site();
             string mfrNo = Site.NewMfrFolder();
             string pdf = Site.Data("mfr-edit") + mfrNo + "/MFR.pdf";
-            File.WriteAllText(pdf, "%PDF-1.4 record");
-            await site.Open(mfrNo);
+            await PdfTests.SaveHtml(site, mfrNo);
 
             Assert.Equal("\"Success\"", await site.Get("PDFViewer/SavePDF"));
-            Assert.Equal("%PDF-1.4 record", File.ReadAllText(Site.Data("agile") + mfrNo + "/MFR.pdf"));
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(Site.Data("agile") + mfrNo + "/MFR.pdf"), 0, 4));
 
             Assert.Equal("\"Success\"", await site.Get("PDFViewer/DeleteFile"));
             Assert.False(File.Exists(pdf));
