@@ -14,7 +14,7 @@ static class AgileServer
         bool done = context.Request.Url.AbsolutePath.Trim('/') switch
         {
             "UploadExcel" => Upload(data, query["MFR_NO"], "MFR.xml"),
-            "UploadPDF" => Upload(data, query["MFR_NO"], "MFR.pdf"),
+            "UploadPDF" => Upload(data, query["MFR_NO"], "MFR.pdf", render: true),
             "PDFService" => RenderPdf(Path.Combine(data, "pdf-service"), query["Path"], query["FileName"]),
             _ => false
         };
@@ -22,13 +22,13 @@ static class AgileServer
         return Reply.Text(context, done ? "Success" : "Failure");
     }
 
-    static bool Upload(string data, string mfrNo, string file)
+    static bool Upload(string data, string mfrNo, string file, bool render = false)
     {
         if (string.IsNullOrEmpty(mfrNo) || Path.GetFileName(mfrNo) != mfrNo)
             return false;
         string folder = Path.Combine(data, "mfr-edit", mfrNo);
         string source = Path.Combine(folder, file);
-        if (file == "MFR.pdf" ? !Render(folder, file) : !File.Exists(source))
+        if (render ? !Render(folder, file) : !File.Exists(source))
             return false;
         string item = Path.Combine(data, "agile", mfrNo);
         Directory.CreateDirectory(item);
