@@ -17,7 +17,13 @@ namespace Sellerex.DataLayer
             }
             catch (Exception writeException)
             {
-                File.WriteAllText("D:/Dortevia/MFR_App/MFR.Net/Exception.txt",writeException.Message+ writeException.StackTrace);
+                try
+                {
+                    File.WriteAllText("D:/Dortevia/MFR_App/MFR.Net/Exception.txt",writeException.Message+ writeException.StackTrace);
+                }
+                catch (Exception)
+                {
+                }
                 return "Failure";
             }
             return "Success";

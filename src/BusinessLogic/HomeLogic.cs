@@ -47,9 +47,9 @@ namespace Sellerex.BusinessLogic
             return HomeLayer.GetRoot();
         }
 
-        public void SaveNodeName(ProductInfo prodInfo)
+        public string SaveNodeName(ProductInfo prodInfo)
         {
-            HomeLayer.SaveNodeName(prodInfo);
+            return HomeLayer.SaveNodeName(prodInfo);
         }
 
         public List<Output> getOutpuListLookup()

@@ -257,7 +257,7 @@ namespace Sellerex.Controllers
                             MFR.ProductInformation[i].ManufacturingPlant[0] = new MasterFormulationRecordProductInformationManufacturingPlant();
                             MFR.ProductInformation[i].ManufacturingPlant[0].Name = node.Attributes["Name"].Value;
                             MFR.ProductInformation[i].ManufacturingPlant[0].Description = node.Attributes["Description"].Value;
-                            MFR.ProductInformation[i].ManufacturingPlant[0].Value = (node.Attributes["Value"] != null && node.Attributes["Value"].Value != "NA" && node.Attributes["Value"].Value != "" && node.Attributes["Value"].Value != string.Empty && node.Attributes["Value"].Value != null && node.Attributes["Value"].Value.Length > 4) ? Sellerex.DataLayer.Data.replaceBR(node.Attributes["Value"].Value.Substring(0, 4)) : "NA";
+                            MFR.ProductInformation[i].ManufacturingPlant[0].Value = (node.Attributes["Value"] != null && node.Attributes["Value"].Value != "NA" && node.Attributes["Value"].Value != "" && node.Attributes["Value"].Value != string.Empty && node.Attributes["Value"].Value != null && node.Attributes["Value"].Value.Length >= 4) ? Sellerex.DataLayer.Data.replaceBR(node.Attributes["Value"].Value.Substring(0, 4)) : "NA";
                             StrLog.AppendLine("ManufacturingPlant:" + MFR.ProductInformation[i].ManufacturingPlant[0].Name + "-----Description:" + MFR.ProductInformation[i].ManufacturingPlant[0].Description + "-----Value:" + MFR.ProductInformation[i].ManufacturingPlant[0].Value);
                             break;
                     }

@@ -32,6 +32,17 @@ namespace Sellerex.Tests
         }
 
         [Fact]
+        public async Task AFourCharacterPlantCodeIsSentAsItIs()
+        {
+            string folder = "B" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Directory.CreateDirectory(Site.Data("biztalk") + folder);
+            File.WriteAllText(Site.Data("biztalk") + folder + "/MFR.xml", File.ReadAllText(Site.TestData("MFR.xml")).Replace("1010 - Sample Pharma Plant, Unit I", "1010"));
+
+            Assert.Equal("Success", (await Send(folder)).GetProperty("Status").GetString());
+            Assert.Contains(Directory.GetFiles(Site.Data("logs"), folder + "_*_Log.txt"), log => File.ReadAllText(log).Contains("-----Value:1010"));
+        }
+
+        [Fact]
         public async Task APathThatIsNoFolderNameIsRefused()
         {
             var answer = await Send("..");

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 using static Sellerex.Tests.EditorTests;
@@ -58,6 +59,46 @@ namespace Sellerex.Tests
             Assert.Equal(outputs, Outputs(doc));
             Assert.Equal(userStages, InputStages(doc, user));
             Assert.All(doc.Descendants("BOMItem"), b => Assert.Equal((string)doc.Descendants("Input").Single(i => (string)i.Attribute("Id") == (string)b.Attribute("INPUT_ID")).Attribute("IN_STAGE_ID"), (string)b.Attribute("StageID")));
+        }
+
+        [Fact]
+        public async Task AProcessWithoutANeighbourIsNotMovedAndTheMoveFails()
+        {
+            var (site, mfrNo) = await Opened();
+            Assert.Equal("\"Failure\"", await site.Get("NodeOperation/Move?PLM_STAGE_ID=" + Json("2.1.2") + "&Direction=" + Json("DOWN") + "&type=" + Json("ManufacturingProcess")));
+            Assert.Equal("W01=1 W02=2 W03=3 W04=4 W05=5", Outputs(Mfr(mfrNo)));
+        }
+
+        [Fact]
+        public async Task StageIdsStayInStepWhenAMaterialListHasNoRefs()
+        {
+            var (site, mfrNo) = await Opened(xml => xml.Replace(" InputRefs=\"\"", "").Replace(" OutputRefs=\"\"", ""));
+            Assert.Equal("\"Success\"", await site.Get("NodeOperation/Move?PLM_STAGE_ID=" + Json("1.1.2") + "&Direction=" + Json("UP") + "&type=" + Json("ManufacturingProcess")));
+            Assert.Equal("2,1", InputStages(Mfr(mfrNo), "1.2.1"));
+        }
+
+        [Fact]
+        public async Task PasteNodeCopiesAProcessIntoAnEmptyFirstProcedure()
+        {
+            var (site, mfrNo) = await Opened(xml => xml.Replace("<ManufacturingProcedure Name=\"Sifting", "<ManufacturingProcedure Name=\"Dispensing\" Flag_For_SAP=\"True\" />\n<ManufacturingProcedure Name=\"Sifting"));
+            string copy = "{\"Copy\":{\"ID\":\"1.2.1\",\"Name\":\"ManufacturingProcess\",\"Parent\":\"1.2\"},\"Paste\":{\"ID\":\"1.1\",\"Name\":\"ManufacturingProcedure\",\"Parent\":\"1\"}}";
+            Assert.Equal("\"Success\"", await site.Get("NodeOperation/PasteNode?CopyArray=" + Uri.EscapeDataString(copy)));
+            var pasted = Node(Mfr(mfrNo), "1.1.1");
+            Assert.Equal("OP_SIFTING", (string)pasted.Attribute("Name"));
+            Assert.Equal("1", (string)pasted.Attribute("STAGE_ID"));
+        }
+
+        [Theory]
+        [InlineData("ManufacturingProcedure", "1.1", "ManufacturingOperation", "2")]
+        [InlineData("ManufacturingOperation", "1", "MasterRecipe", "0")]
+        public async Task AFailedCopyFailsThePasteAndChangesNothing(string type, string id, string targetType, string target)
+        {
+            var (site, mfrNo) = await Opened(xml => Regex.Replace(xml, "(<BOMItem [^>]*) PriorityText=\"[^\"]*\"", "$1"));
+            string copy = "{\"Copy\":{\"ID\":\"" + id + "\",\"Name\":\"" + type + "\",\"Parent\":\"\"},\"Paste\":{\"ID\":\"" + target + "\",\"Name\":\"" + targetType + "\",\"Parent\":\"\"}}";
+            Assert.Equal("\"Failure\"", await site.Get("NodeOperation/PasteNode?CopyArray=" + Uri.EscapeDataString(copy)));
+            Assert.Equal("0 1 1.1 1.1.1 1.1.2 1.2 1.2.1 2 2.1 2.1.1 2.1.2", Tree(await site.Get("Home/GetJSON")));
+            await site.Get("Home/DeleteSI?Id=sIPoint_3");
+            Assert.Equal(5, Mfr(mfrNo).Descendants("BOMItem").Count());
         }
 
         [Fact]

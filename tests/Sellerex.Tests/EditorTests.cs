@@ -14,10 +14,14 @@ namespace Sellerex.Tests
     // The editor's jobs, called over HTTP as its pages call them, on an MFR opened with Home/Index.
     public class EditorTests
     {
-        internal static async Task<(Site, string)> Opened()
+        // edit, if given, rewrites the MFR.xml text before the open.
+        internal static async Task<(Site, string)> Opened(Func<string, string> edit = null)
         {
             var site = new Site();
             string mfrNo = Site.NewMfrFolder();
+            string xml = Site.Data("mfr-edit") + mfrNo + "/MFR.xml";
+            if (edit != null)
+                File.WriteAllText(xml, edit(File.ReadAllText(xml)));
             await site.Open(mfrNo);
             return (site, mfrNo);
         }
@@ -117,6 +121,7 @@ namespace Sellerex.Tests
 
             string answer = await site.Post("Home/SaveNodeName", Form(page,
                 ("prodCode.value", "30000999"), ("remarks.value", "Line one\r\nA & B"),
+                ("spec.Name", "Specification"), ("spec.Description", "Finished product specification"), ("spec.value", "FPS/PCM500/02"),
                 ("splIinst.SIlist[3].Text", "Wear gloves"),
                 ("cCtrlPoints.cPlist[2].step", "Compression"), ("cCtrlPoints.cPlist[2].parameter", "Hardness"),
                 ("cCtrlPoints.cPlist[2].justification", "Dissolution"), ("cCtrlPoints.cPlist[2].riskFactor", "Low")));
@@ -126,8 +131,26 @@ namespace Sellerex.Tests
             Assert.Equal("Line one&lt;br&gt;A &amp; B", (string)doc.Descendants("Remarks").Single().Attribute("Value"));
             Assert.Equal("Alu-PVC blister of 10 tablets<br>250 micron clear PVC film", (string)doc.Descendants("PrimaryPackaging").Single().Attribute("Value"));
             Assert.Equal("Agile product code", (string)doc.Descendants("ProductCode").Single().Attribute("Description"));
+            Assert.Equal("FPS/PCM500/02", (string)doc.Descendants("Specification").Single().Attribute("Value"));
+            Assert.StartsWith("Paracetamol is light sensitive", (string)doc.Descendants("ProductSpecificInstructions").Single().Attribute("Value"));
             Assert.Equal("1 2 3 4", string.Join(" ", doc.Descendants("Instruction").Select(i => (string)i.Attribute("Id"))));
             Assert.Equal("Wet granulation|Fluid bed drying|Compression", string.Join("|", doc.Descendants("Point").Select(p => (string)p.Attribute("Step"))));
+        }
+
+        [Fact]
+        public async Task SaveNodeNameWithoutControlPointsSavesTheRestAndAFailedSaveSaysSo()
+        {
+            var (site, mfrNo) = await Opened();
+            var fields = Form(await site.Get("Home/GetRoot"), ("prodCode.value", "30000777")).Where(f => !f.Item1.StartsWith("cCtrlPoints")).ToArray();
+            Assert.Equal("\"Success\"", await site.Post("Home/SaveNodeName", fields));
+            var doc = Mfr(mfrNo);
+            Assert.Equal("30000777", (string)doc.Descendants("ProductCode").Single().Attribute("Value"));
+            Assert.Empty(doc.Descendants("Point"));
+
+            string xml = Site.Data("mfr-edit") + mfrNo + "/MFR.xml";
+            File.WriteAllText(xml, Regex.Replace(File.ReadAllText(xml), "<CriticalControlPoints.*?(/>|</CriticalControlPoints>)", "", RegexOptions.Singleline));
+            await site.Open(mfrNo);
+            Assert.Equal("\"Failure\"", await site.Post("Home/SaveNodeName", Form(await site.Get("Home/GetRoot"), ("cCtrlPoints.IsApplicable", "false"))));
         }
 
         [Fact]
@@ -158,7 +181,11 @@ namespace Sellerex.Tests
         {
             var (site, mfrNo) = await Opened();
             Assert.Equal("\"Saved status: File Saved!\"", await site.Get("Home/SaveFile"));
+            Assert.Equal("\"Saved status: File Saved!\"", await site.Get("Home/SaveFile"));
             Assert.True(File.Exists(Site.Data("mfr-edit") + mfrNo + "/newMFR.xml"));
+            Assert.False(File.Exists(Site.Data("mfr-edit") + mfrNo + "/newnewMFR.xml"));
+            await site.Get("Home/DeleteCP?Id=sPoint_1");
+            Assert.Equal("2", string.Join(" ", Mfr(mfrNo).Descendants("Point").Select(p => (string)p.Attribute("Id"))));
             var outputs = JsonDocument.Parse(await site.Get("Home/getoutputList")).RootElement.EnumerateArray().ToList();
             Assert.Equal("W01 W02 W03 W04 W05", string.Join(" ", outputs.Select(o => o.GetProperty("Id").GetString())));
             Assert.Equal("58.000", outputs[0].GetProperty("QtBatch").GetProperty("Value").GetString());
@@ -191,6 +218,20 @@ namespace Sellerex.Tests
         }
 
         [Fact]
+        public async Task SaveNodeNameAddsAProcedureOrAnOperationNotYetInTheTree()
+        {
+            var (site, mfrNo) = await Opened();
+            Assert.Equal("\"Success\"", await site.Post("Procedure/SaveNodeName", ("PLM_STAGE_ID", "2"), ("title", "Procedure"), ("Name", "Coating"), ("Flag", "true")));
+            Assert.Equal("\"Success\"", await site.Post("Operation/SaveNodeName", ("PLM_STAGE_ID", "3"), ("title", "Operation"), ("Name", "PACKING")));
+            var doc = Mfr(mfrNo);
+            var coating = Node(doc, "2.2");
+            Assert.Equal("Coating", (string)coating.Attribute("Name"));
+            Assert.Equal("True", (string)coating.Attribute("Flag_For_SAP"));
+            Assert.Equal("PACKING", (string)doc.Descendants("ProcessSegment").Single().Elements().Last().Attribute("Name"));
+            Assert.Equal("\"Failure\"", await site.Post("Operation/SaveNodeName", ("PLM_STAGE_ID", "1"), ("title", "Operation"), ("Name", "")));
+        }
+
+        [Fact]
         public async Task GetProcessShowsTheProcessAndSaveNodeNameWritesIt()
         {
             var (site, mfrNo) = await Opened();
@@ -220,6 +261,19 @@ namespace Sellerex.Tests
             Assert.Equal("1,1", InputStages(doc, "1.1.1"));
         }
 
+        [Fact]
+        public async Task SaveNodeNameTakesEmptyProcessTextAndKeepsNoInvalidText()
+        {
+            var (site, mfrNo) = await Opened();
+            string page = await site.Get("Process/GetProcess?ID=2.1.2&Name=LUBRICATION&nodeName=ManufacturingProcess&rootNodeName=x");
+            string row = "Inps[" + Regex.Match(page, "name=\"Inps\\[(\\d+)\\]\\.Id\" type=\"text\" value=\"\"").Groups[1].Value + "].";
+            Assert.Equal("\"Success\"", await site.Post("Process/SaveNodeName", Form(page, ("textBx1", ""), (row + "Id", "I06"), (row + "Name", "Talc"))));
+
+            Assert.Equal("\"Failure||Invalid Tag\"", await site.Post("Process/SaveNodeName", Form(page, ("textBx1", "Failure"))));
+            await site.Post("Operation/SaveNodeName", ("PLM_STAGE_ID", "2"), ("title", "Operation"), ("Name", "DRYING"));
+            Assert.NotEqual("Failure", (string)Node(Mfr(mfrNo), "2.1.2").Element("ProcessDetails"));
+        }
+
         [Theory]
         [InlineData("I05", "Inputs", "Input")]
         [InlineData("W05", "Output", "Output")]
@@ -228,8 +282,11 @@ namespace Sellerex.Tests
         public async Task DeleteOperationRemovesOneItemOfTheProcess(string id, string type, string element)
         {
             var (site, mfrNo) = await Opened();
-            await site.Get("Process/GetProcess?ID=2.1.2&Name=LUBRICATION&nodeName=ManufacturingProcess&rootNodeName=x");
-            Assert.Equal("{\"Message\":\"" + type + "||" + id + "\",\"Value\":\"SUCCESS\"}", await site.Get("Process/deleteOperation?nodeID=" + id + "&type=" + type));
+            string page = await site.Get("Process/GetProcess?ID=2.1.2&Name=LUBRICATION&nodeName=ManufacturingProcess&rootNodeName=x");
+            Assert.Equal(HttpStatusCode.NotFound, (await site.Http.GetAsync("Process/deleteOperation?nodeID=" + id + "&type=" + type)).StatusCode);
+            Assert.Contains(Mfr(mfrNo).Descendants(element), e => (string)e.Attribute("Id") == id);
+            var token = Form(page).Single(f => f.Item1 == "__RequestVerificationToken");
+            Assert.Equal("{\"Message\":\"" + type + "||" + id + "\",\"Value\":\"SUCCESS\"}", await site.Post("Process/deleteOperation", token, ("nodeID", id), ("type", type)));
             var doc = Mfr(mfrNo);
             XElement scope = element == "Input" || element == "Output" ? doc.Root : Node(doc, "2.1.2");
             Assert.DoesNotContain(scope.Descendants(element), e => (string)e.Attribute("Id") == id);

@@ -39,11 +39,8 @@ namespace Sellerex.Tests
         [Fact]
         public async Task FinalSaveUploadDropsUnusedBomItemsAndUploadsTheMfr()
         {
-            var site = new Site();
-            string mfrNo = Site.NewMfrFolder();
+            var (site, mfrNo) = await EditorTests.Opened(text => text.Replace("<BOM>", "<BOM>\n    <BOMItem IsScalable=\"True\" MaterialCode=\"10000199\" StageID=\"1\" StandardQuantity=\"1.000\" FunctionalCategory=\"Diluent\" MaterialDescription=\"Unused Lactose\" OperationID=\"\" AlternateMaterialGroupID=\"\" UOM=\"kg\" BOM_PLM_STAGE_ID=\"1.1.1\" QTY_BATCH_VALUE=\"1.000\" QTY_BATCH_UOM=\"kg\" QTY_UNIT_VALUE=\"10.000\" QTY_UNIT_UOM=\"mg\" INPUT_ID=\"I09\" PriorityText=\"\" Priority=\"\" IIGListed=\"No\" Source=\"\" />"));
             string xml = Site.Data("mfr-edit") + mfrNo + "/MFR.xml";
-            File.WriteAllText(xml, File.ReadAllText(xml).Replace("<BOM>", "<BOM>\n    <BOMItem IsScalable=\"True\" MaterialCode=\"10000199\" StageID=\"1\" StandardQuantity=\"1.000\" FunctionalCategory=\"Diluent\" MaterialDescription=\"Unused Lactose\" OperationID=\"\" AlternateMaterialGroupID=\"\" UOM=\"kg\" BOM_PLM_STAGE_ID=\"1.1.1\" QTY_BATCH_VALUE=\"1.000\" QTY_BATCH_UOM=\"kg\" QTY_UNIT_VALUE=\"10.000\" QTY_UNIT_UOM=\"mg\" INPUT_ID=\"I09\" PriorityText=\"\" Priority=\"\" IIGListed=\"No\" Source=\"\" />"));
-            await site.Open(mfrNo);
 
             Assert.Equal("\"Success\"", await site.Get("Home/finalSaveUpload"));
 
@@ -73,6 +70,8 @@ namespace Sellerex.Tests
             Assert.Contains("Magnesium Stearate", body);
             Assert.DoesNotContain("E. Authoriser", body);
             Assert.DoesNotContain("Domestic (India)", body);
+            Assert.DoesNotContain("footerdiv>", body);
+            Assert.DoesNotContain("headerdiv>", body);
         }
 
         [Fact]
@@ -128,6 +127,17 @@ namespace Sellerex.Tests
                 Assert.DoesNotContain(dropped, footer);
             // the authorised date stands as each pending change's date
             Assert.Contains("<td> 08-05-2024 </td>", File.ReadAllText(dir + "MFR.html"));
+
+            // a record not yet approved nor authorised
+            File.WriteAllText(dir + "Workflow.json", @"{
+  ""1"": { ""Status"": ""Prepared By"", ""SignOff"": ""Approved"", ""Time"": ""2024-05-01 10:00:00"", ""Time1"": ""01-05-2024"", ""Reviewer"": ""The Preparer"" },
+  ""2"": { ""Status"": ""Checked By"", ""SignOff"": ""Approved"", ""Time"": ""2024-05-03 09:00:00"", ""Time1"": ""03-05-2024"", ""Reviewer"": ""The Checker"" }
+}");
+            Assert.Equal("{\"Status\":\"Success\"}", await new Site().Get("PDFService/Index?Path=" + path + "&FileName=MFR-000123"));
+            footer = File.ReadAllText(dir + "MFR-Footer.html");
+            Assert.Contains("The Preparer<br>01-05-2024", footer);
+            Assert.Contains("The Checker<br>03-05-2024", footer);
+            Assert.DoesNotContain("Late Authoriser", footer);
         }
     }
 }

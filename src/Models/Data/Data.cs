@@ -492,8 +492,8 @@ namespace Sellerex.DataLayer
             approvedList = filterWorkFlowDate(approvedList);
             authorizedList = filterWorkFlowDate(authorizedList);
 
-            FinalList.Add(preparedList[preparedList.Count - 1]);
-            FinalList.Add(checkedList[checkedList.Count - 1]);
+            FinalList.AddRange(preparedList.Skip(preparedList.Count - 1));
+            FinalList.AddRange(checkedList.Skip(checkedList.Count - 1));
 
             if (approvedList.Count >= 3)
             {
@@ -507,10 +507,10 @@ namespace Sellerex.DataLayer
             }
             else
             {
-                FinalList.Add(approvedList[0]);
+                FinalList.AddRange(approvedList.Take(1));
             }
 
-            FinalList.Add(authorizedList[authorizedList.Count - 1]);
+            FinalList.AddRange(authorizedList.Skip(authorizedList.Count - 1));
 
             return FinalList;
         }
@@ -723,7 +723,7 @@ namespace Sellerex.DataLayer
                         }
                         node.Attributes["Name"].Value = ((Procedure)saveOBJ).Name.Trim();
                     }
-                    else
+                    else if (node != null)
                     {
                         foreach (XmlNode childNode in node.ChildNodes)
                         {
@@ -732,10 +732,10 @@ namespace Sellerex.DataLayer
                         }
                         counter++;
                         attrList.Clear();
-                        attrList.Add(new KeyValuePair<string, string>("Name", ((Operation)saveOBJ).Name.Trim()));
+                        attrList.Add(new KeyValuePair<string, string>("Name", ((Procedure)saveOBJ).Name.Trim()));
                         attrList.Add(new KeyValuePair<string, string>("Icon", "fa fa-code-fork fork"));
                         attrList.Add(new KeyValuePair<string, string>("PLM_STAGE_ID", node.Attributes["PLM_STAGE_ID"].Value + "." + counter.ToString()));
-                        attrList.Add(new KeyValuePair<string, string>("Flag_For_SAP", node.Attributes["Flag_For_SAP"].Value + "." + counter.ToString()));
+                        attrList.Add(new KeyValuePair<string, string>("Flag_For_SAP", ((Procedure)saveOBJ).Flag.ToString()));
                         writeRootAttributes(node, "ManufacturingProcedure", attrList);
                     }
                 }
@@ -760,8 +760,8 @@ namespace Sellerex.DataLayer
                         attrList.Clear();
                         attrList.Add(new KeyValuePair<string, string>("Name", ((Operation)saveOBJ).Name.Trim()));
                         attrList.Add(new KeyValuePair<string, string>("Icon", "fa fa-cogs cogs"));
-                        attrList.Add(new KeyValuePair<string, string>("PLM_STAGE_ID", counter == 1 ? "1.1.1" : node.Attributes["PLM_STAGE_ID"].Value + "." + counter.ToString()));
-                        writeRootAttributes(node, "ManufacturingOperation", attrList);
+                        attrList.Add(new KeyValuePair<string, string>("PLM_STAGE_ID", counter == 1 ? "1.1.1" : moNodes[0].Attributes["PLM_STAGE_ID"].Value + "." + counter.ToString()));
+                        writeRootAttributes(moNodes[0], "ManufacturingOperation", attrList);
                     }
                 }
                 else if (type == "Root")
@@ -951,16 +951,16 @@ namespace Sellerex.DataLayer
                         attrNode = xDoc.GetElementsByTagName("Specification");
                         if (attrNode != null && attrNode.Count > 0)
                         {
-                            attrNode[0].Attributes["Name"].Value = basicInfo.prodSpecific.Name;
-                            attrNode[0].Attributes["Description"].Value = basicInfo.prodSpecific.Description;
-                            attrNode[0].Attributes["Value"].Value = insertBR(basicInfo.prodSpecific.value);
+                            attrNode[0].Attributes["Name"].Value = basicInfo.spec.Name;
+                            attrNode[0].Attributes["Description"].Value = basicInfo.spec.Description;
+                            attrNode[0].Attributes["Value"].Value = insertBR(basicInfo.spec.value);
                         }
                         else
                         {
                             attrList.Clear();
                             attrList.Add(new KeyValuePair<string, string>("Name", "Specification"));
-                            attrList.Add(new KeyValuePair<string, string>("Description", basicInfo.prodSpecific.Description));
-                            attrList.Add(new KeyValuePair<string, string>("Value", insertBR(basicInfo.prodSpecific.value)));
+                            attrList.Add(new KeyValuePair<string, string>("Description", basicInfo.spec.Description));
+                            attrList.Add(new KeyValuePair<string, string>("Value", insertBR(basicInfo.spec.value)));
                             writeRootAttributes(xDoc.GetElementsByTagName("ProductInformation")[0], "Specification", attrList);
                         }
                     }
@@ -1153,7 +1153,7 @@ namespace Sellerex.DataLayer
                             }
                         }
                     }
-                    else if (!basicInfo.cCtrlPoints.IsApplicable)
+                    else
                     {
                         attrNode = xDoc.GetElementsByTagName("CriticalControlPoints");
                         attrList.Clear();
@@ -1174,6 +1174,7 @@ namespace Sellerex.DataLayer
             catch (Exception ex)
             {
                 Logger.writeException(ex.Message, ex.StackTrace, "");
+                throw;
             }
         }
         #endregion
@@ -1421,6 +1422,7 @@ namespace Sellerex.DataLayer
                 if (start != -1 && end != -1)
                 {
                     invisible = text.Substring(start + startString.Length, end - start - startString.Length);
+                    snig = string.Empty;
                     int j = 0;
                     while (j < invisible.Length)
                     {
@@ -1432,10 +1434,10 @@ namespace Sellerex.DataLayer
                         catch (Exception ex)
                         {
                             snig = snig + invisible.Substring(j, (invisible.Length - j));
-                            j = j + 120;
+                            j = j + 140;
                         }
                     }
-                    strNigNomer = text.Replace(startString + text.Substring(start + startString.Length, end - start - startString.Length) + endString, startString + snig + endString);
+                    strNigNomer = strNigNomer.Replace(startString + text.Substring(start + startString.Length, end - start - startString.Length) + endString, startString + snig + endString);
                     text = text.Substring(end + endString.Length);
                 }
                 else
@@ -1483,7 +1485,6 @@ namespace Sellerex.DataLayer
         /// <returns></returns>
         public static string ExtractDeleteFromString(string text, string startString, string endString)
         {
-            StringBuilder strList = new StringBuilder();
             string invisible = text;
             int completeLength = 0;
             int incompleteLenght = 0;
@@ -1497,7 +1498,7 @@ namespace Sellerex.DataLayer
 
                     if (completeLength != -1 && incompleteLenght != -1)
                     {
-                        strList.Append(HttpUtility.HtmlDecode(text.Substring(completeLength + startString.Length, incompleteLenght - completeLength - startString.Length)));
+                        invisible = invisible.Replace(text.Substring(completeLength, incompleteLenght + endString.Length - completeLength), "");
                         text = text.Substring(incompleteLenght + endString.Length);
                     }
                     else
@@ -1506,8 +1507,6 @@ namespace Sellerex.DataLayer
                     }
                 }
             }
-            invisible = invisible.Replace(strList.ToString(), "");
-
             return invisible;
         }
         /// <summary>
@@ -1885,7 +1884,7 @@ namespace Sellerex.DataLayer
                     value = value + searchNode.Attributes["FuncCategory"].Value + ",";
                 }
             };
-            return value.Substring(0, value.Length - 1);
+            return value == string.Empty ? value : value.Substring(0, value.Length - 1);
         }
         /// <summary>
         /// Get List from input parameters in xml File

@@ -65,16 +65,17 @@ namespace Sellerex.Controllers
         [HttpPost]
         public JsonResult SaveNodeName(ProductInfo obj)
         {
+            string _result = "Failure";
             try
             {
                 HomeLogic _obj = new HomeLogic();
-                _obj.SaveNodeName(obj);
+                _result = _obj.SaveNodeName(obj);
             }
             catch (Exception Ex)
             {
                 Logger.writeException(Ex.Message, Ex.StackTrace, "");
             }
-            return Json("Success", "application/json; charset=utf-8");
+            return Json(_result, "application/json; charset=utf-8");
         }
 
         [HttpGet]

@@ -46,7 +46,8 @@ namespace Sellerex.Controllers
             return null;
         }
 
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult deleteOperation(string nodeID, string type)
         {
             ProcessLogic _obj = new ProcessLogic();

@@ -247,7 +247,7 @@ namespace Sellerex.DataLayer
                     if (parameter.Name == "Parameter" && parameter.Attributes["Name"].Value == "OP_I_MFR_MATERIAL_LIST")
                     {
 
-                        inputRef = parameter.Attributes["InputRefs"] != null ? parameter.Attributes["InputRefs"].Value.Split(',') : null;
+                        inputRef = parameter.Attributes["InputRefs"] != null ? parameter.Attributes["InputRefs"].Value.Split(',') : new string[0];
                         foreach (string input in inputRef)
                         {
                             if (input != null && input != string.Empty)
@@ -294,8 +294,8 @@ namespace Sellerex.DataLayer
                     }
                     if (parameter.Name == "Parameter" && parameter.Attributes["Name"].Value == "OP_I_MFR_MATERIAL_LIST")
                     {
-                        inputRef = parameter.Attributes["InputRefs"] != null ? parameter.Attributes["InputRefs"].Value.Split(',') : null;
-                        OutputRef = parameter.Attributes["OutputRefs"] != null ? parameter.Attributes["OutputRefs"].Value.Split(',') : null;
+                        inputRef = parameter.Attributes["InputRefs"] != null ? parameter.Attributes["InputRefs"].Value.Split(',') : new string[0];
+                        OutputRef = parameter.Attributes["OutputRefs"] != null ? parameter.Attributes["OutputRefs"].Value.Split(',') : new string[0];
                         foreach (string input in inputRef)
                         {
                             if (input != null && input != string.Empty)
@@ -373,7 +373,10 @@ namespace Sellerex.DataLayer
                 }
                 Data.convertXML();
                 renameProcess();
-                Result = "Success";
+                if (type != "ManufacturingProcess")
+                {
+                    Result = "Success";
+                }
             }
             catch (Exception)
             {
@@ -586,13 +589,13 @@ namespace Sellerex.DataLayer
                         }
 
                         Data.xDoc.Save(Data.fileName);
+                        Result = "Success";
                     }
                     else
                     {
                         Result = "Failure:Child cannot be moved further.";
                     }
                 }
-                Result = "Success";
             }
             catch (Exception)
             {
@@ -648,6 +651,8 @@ namespace Sellerex.DataLayer
             }
             catch (Exception)
             {
+                //drop what the failed copy left in the document
+                Data.loadXML();
                 Result = "Failure";
             }
             return Result;
@@ -924,7 +929,7 @@ namespace Sellerex.DataLayer
                         position--;
                         if (position == 0)
                         {
-                            position = 1;
+                            return StageID;
                         }
                         PLMStageID = position.ToString() + ".1";
                         getStageIDCopy(PLMStageID, true, ref StageID);
@@ -1031,7 +1036,7 @@ namespace Sellerex.DataLayer
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
         /// <summary>
@@ -1143,7 +1148,7 @@ namespace Sellerex.DataLayer
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
         #endregion COPY PASTE
@@ -1287,7 +1292,7 @@ namespace Sellerex.DataLayer
                         decOPIDNew = Convert.ToDecimal(othPLMStageID) - Convert.ToDecimal(0.1);
                         othPLMStageID = decOPIDNew.ToString();
                     }
-                } while (Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]") == null);
+                } while (Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]") == null && decOPIDNew > 0);
             }
             else
             {
@@ -1309,7 +1314,7 @@ namespace Sellerex.DataLayer
             }
             foreach (XmlNode otput in outpt[0].ChildNodes)
             {
-                if (Convert.ToInt32(otput.Attributes["STAGE_ID"].Value) > Convert.ToInt32(Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]").Attributes["STAGE_ID"].Value))
+                if (Convert.ToInt32(otput.Attributes["STAGE_ID"].Value) > Convert.ToInt32(Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]")?.Attributes["STAGE_ID"].Value ?? "0"))
                 {
                     otput.Attributes["STAGE_ID"].Value = (Convert.ToInt32(otput.Attributes["STAGE_ID"].Value) - 1).ToString();
                 }

@@ -61,6 +61,11 @@ namespace Sellerex.DataLayer
                         { 
                             HttpContext.Current.Session.Remove("Exception");
                         }
+                        //the record's folder must stay inside the MFR folder
+                        if (MFR_NUM != null && !Path.GetFullPath(Data.folderPath + MFR_NUM + "/").StartsWith(Path.GetFullPath(Data.folderPath)))
+                        {
+                            throw new ArgumentException("The MFR_NO must name a folder inside the MFR folder.");
+                        }
                         var _UserDetails = new UserDetails();
                         _UserDetails.MFR_NO = MFR_NUM;
                         _UserDetails.UserName = UserName;
@@ -232,9 +237,9 @@ namespace Sellerex.DataLayer
                 try
                 {
                     byte[] encoded = System.IO.File.ReadAllBytes(Data.fileName);
-                    Data.fileName = Data.fileName.Replace(Data.fileName.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries).Last() ,"new" + Data.fileName.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries).Last());
+                    string _newFileName = Data.fileName.Replace(Data.fileName.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries).Last() ,"new" + Data.fileName.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries).Last());
                     //write it back.
-                    using (System.IO.FileStream fs = System.IO.File.Create(Data.fileName))
+                    using (System.IO.FileStream fs = System.IO.File.Create(_newFileName))
                     {
                         using (StreamWriter w = new StreamWriter(fs))
                         {
@@ -352,11 +357,11 @@ namespace Sellerex.DataLayer
                                         _prodInfo.calc.value = _prodInfo.calc.value.Replace("<br>", Environment.NewLine);
                                         break;
                                     case "Specification":
-                                        _prodInfo.prodSpecific = new ProductSpecificInstructions();
-                                        _prodInfo.prodSpecific.value = Data.checkAttribute(item.Attributes["Value"]);
-                                        _prodInfo.prodSpecific.Description = Data.checkAttribute(item.Attributes["Description"]);
-                                        _prodInfo.prodSpecific.Name = Data.checkAttribute(item.Attributes["Name"]);
-                                        _prodInfo.prodSpecific.value = _prodInfo.prodSpecific.value.Replace("<br>", Environment.NewLine);
+                                        _prodInfo.spec = new Specification();
+                                        _prodInfo.spec.value = Data.checkAttribute(item.Attributes["Value"]);
+                                        _prodInfo.spec.Description = Data.checkAttribute(item.Attributes["Description"]);
+                                        _prodInfo.spec.Name = Data.checkAttribute(item.Attributes["Name"]);
+                                        _prodInfo.spec.value = _prodInfo.spec.value.Replace("<br>", Environment.NewLine);
                                         break;
                                     case "Precautions":
                                         _prodInfo.preCaution = new Precautions();
@@ -596,8 +601,8 @@ namespace Sellerex.DataLayer
                         _stagId += 1;
                         _attributes.Clear();
                         _attributes.Add(new KeyValuePair<string, string>("Name", "NewOperation"));
-                        _attributes.Add(new KeyValuePair<string, string>("PLM_STAGE_ID", (_currNodeStagId == "") ? "1.1.1": (_currNodeStagId.Substring(0, _currNodeStagId.Length - 1) + _stagId.ToString())));
-                        _attributes.Add(new KeyValuePair<string, string>("UNIQUE_ID", (_currNodeStagId == "") ?"U_1.1.1": "U_"+ _currNodeStagId.Substring(0, _currNodeStagId.Length - 1) + _stagId.ToString()));
+                        _attributes.Add(new KeyValuePair<string, string>("PLM_STAGE_ID", (_currNodeStagId == "") ? "1.1.1": (_currNodeStagId.Substring(0, _currNodeStagId.LastIndexOf('.') + 1) + _stagId.ToString())));
+                        _attributes.Add(new KeyValuePair<string, string>("UNIQUE_ID", (_currNodeStagId == "") ?"U_1.1.1": "U_"+ _currNodeStagId.Substring(0, _currNodeStagId.LastIndexOf('.') + 1) + _stagId.ToString()));
                         _attributes.Add(new KeyValuePair<string, string>("Icon", "fa fa-cogs cogs"));
                         Data.writeRootAttributes(_nodeTemp[0].ParentNode, "ManufacturingOperation", _attributes);
                     }
@@ -609,8 +614,8 @@ namespace Sellerex.DataLayer
                     _stagId += 1;
                     _attributes.Clear();
                     _attributes.Add(new KeyValuePair<string, string>("Name", "NewProcedure"));
-                    _attributes.Add(new KeyValuePair<string, string>("PLM_STAGE_ID", (_currNodeStagId == "") ? nodeJS.id + "." + _stagId.ToString() : _currNodeStagId.Substring(0, _currNodeStagId.Length - 1) + _stagId.ToString()));
-                    _attributes.Add(new KeyValuePair<string, string>("UNIQUE_ID", (_currNodeStagId == "") ? "U_" + nodeJS.id + "." + _stagId.ToString() : "U_" + _currNodeStagId.Substring(0, _currNodeStagId.Length - 1) + _stagId.ToString()));
+                    _attributes.Add(new KeyValuePair<string, string>("PLM_STAGE_ID", (_currNodeStagId == "") ? nodeJS.id + "." + _stagId.ToString() : _currNodeStagId.Substring(0, _currNodeStagId.LastIndexOf('.') + 1) + _stagId.ToString()));
+                    _attributes.Add(new KeyValuePair<string, string>("UNIQUE_ID", (_currNodeStagId == "") ? "U_" + nodeJS.id + "." + _stagId.ToString() : "U_" + _currNodeStagId.Substring(0, _currNodeStagId.LastIndexOf('.') + 1) + _stagId.ToString()));
                     _attributes.Add(new KeyValuePair<string, string>("Icon", "fa fa-code-fork fork"));
                     
                     Data.writeRootAttributes(_selNode, "ManufacturingProcedure", _attributes);

@@ -441,7 +441,7 @@ namespace Sellerex.DataLayer
 
                             XmlNodeList Inputs1 = Data.xDoc.GetElementsByTagName("Inputs");
                             
-                            if (xprocInfo.textBx1.Contains(xprocInfo.Inps[x].Id))
+                            if (xprocInfo.textBx1 != null && xprocInfo.textBx1.Contains(xprocInfo.Inps[x].Id))
                             {
                                 using (XmlWriter writer = Inputs1[0].CreateNavigator().AppendChild())
                                 {
@@ -740,6 +740,8 @@ namespace Sellerex.DataLayer
                 }
                 if (found)
                 {
+                    //drop the invalid text from the document
+                    Data.loadXML();
                     res = "Failure||Invalid Tag";
                     return res;
                 }
