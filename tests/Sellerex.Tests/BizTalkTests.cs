@@ -43,6 +43,24 @@ namespace Sellerex.Tests
         }
 
         [Fact]
+        public async Task AMissingLogsFolderDoesNotStopTheSend()
+        {
+            string folder = "B" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Directory.CreateDirectory(Site.Data("biztalk") + folder);
+            File.Copy(Site.TestData("MFR.xml"), Site.Data("biztalk") + folder + "/MFR.xml");
+            string logs = Site.Data("logs").TrimEnd('/'), away = logs + "-" + folder;
+            Directory.Move(logs, away);
+            try
+            {
+                Assert.Equal("Success", (await Send(folder)).GetProperty("Status").GetString());
+            }
+            finally
+            {
+                Directory.Move(away, logs);
+            }
+        }
+
+        [Fact]
         public async Task APathThatIsNoFolderNameIsRefused()
         {
             var answer = await Send("..");
