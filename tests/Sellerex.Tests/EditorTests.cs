@@ -229,6 +229,7 @@ namespace Sellerex.Tests
             Assert.Equal("True", (string)coating.Attribute("Flag_For_SAP"));
             Assert.Equal("PACKING", (string)doc.Descendants("ProcessSegment").Single().Elements().Last().Attribute("Name"));
             Assert.Equal("\"Failure\"", await site.Post("Operation/SaveNodeName", ("PLM_STAGE_ID", "1"), ("title", "Operation"), ("Name", "")));
+            Assert.Equal("\"Failure\"", await site.Post("Procedure/SaveNodeName", ("PLM_STAGE_ID", "9.9"), ("title", "Procedure"), ("Name", "Coating")));
         }
 
         [Fact]

@@ -738,6 +738,10 @@ namespace Sellerex.DataLayer
                         attrList.Add(new KeyValuePair<string, string>("Flag_For_SAP", ((Procedure)saveOBJ).Flag.ToString()));
                         writeRootAttributes(node, "ManufacturingProcedure", attrList);
                     }
+                    else
+                    {
+                        throw new ArgumentException("No procedure or operation has the stage id " + ((Procedure)saveOBJ).PLM_STAGE_ID);
+                    }
                 }
                 else if (type == "Operation")
                 {
