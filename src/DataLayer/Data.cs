@@ -344,8 +344,7 @@ namespace Sellerex.DataLayer
             catch (Exception x)
             {
                 Logger.writeException(x.Message, x.StackTrace, "");
-                string exceptionMessage = x.Message;
-                if (exceptionMessage.Contains("json"))
+                if (x.Message.Contains("json"))
                 {
                     throw new FileNotFoundException(
                              "DetailsInfoNotFound",
@@ -463,8 +462,7 @@ namespace Sellerex.DataLayer
             catch (Exception x)
             {
                 Logger.writeException(x.Message, x.StackTrace, "");
-                string exceptionMessage = x.Message;
-                if (exceptionMessage.Contains("json"))
+                if (x.Message.Contains("json"))
                 {
                     throw new FileNotFoundException(
                              "DetailsInfoNotFound",
@@ -1107,10 +1105,9 @@ namespace Sellerex.DataLayer
                         attrNode = xDoc.GetElementsByTagName("SpecialInstruction");
                         attrList.Clear();
                         int counter = 0;
-                        for (int i = 0; i < attrNode[0].ChildNodes.Count; i--)
+                        while (attrNode[0].ChildNodes.Count > 0)
                         {
-                            attrNode[0].RemoveChild(attrNode[0].ChildNodes[i]);
-                            i++;
+                            attrNode[0].RemoveChild(attrNode[0].ChildNodes[0]);
                         }
                         foreach (SpecialInstruction itemSI in basicInfo.splIinst.SIlist)
                         {
@@ -1133,10 +1130,9 @@ namespace Sellerex.DataLayer
                         attrNode[0].Attributes["IsApplicable"].Value = Convert.ToString(basicInfo.cCtrlPoints.IsApplicable);
                         attrList.Clear();
                         int counter = 0;
-                        for (int i = 0; i < attrNode[0].ChildNodes.Count; i--)
+                        while (attrNode[0].ChildNodes.Count > 0)
                         {
-                            attrNode[0].RemoveChild(attrNode[0].ChildNodes[i]);
-                            i++;
+                            attrNode[0].RemoveChild(attrNode[0].ChildNodes[0]);
                         }
                         foreach (CriticalControlPoint itemSI in basicInfo.cCtrlPoints.cPlist)
                         {
@@ -1165,10 +1161,9 @@ namespace Sellerex.DataLayer
 
                         if (attrNode != null && attrNode.Count > 0)
                         {
-                            for (int i = 0; i < attrNode[0].ChildNodes.Count; i--)
+                            while (attrNode[0].ChildNodes.Count > 0)
                             {
-                                attrNode[0].RemoveChild(attrNode[0].ChildNodes[i]);
-                                i++;
+                                attrNode[0].RemoveChild(attrNode[0].ChildNodes[0]);
                             }
                         }
                     }
@@ -1412,8 +1407,8 @@ namespace Sellerex.DataLayer
         public static string AddSpace(string text, string startString, string endString)
         {
             string invisible = text;
-            string snig = string.Empty;
-            string strNigNomer = text;
+            string wrapped = string.Empty;
+            string strFormatted = text;
             int start = 0;
             int end = 0;
             bool endNow = false;
@@ -1426,22 +1421,22 @@ namespace Sellerex.DataLayer
                 if (start != -1 && end != -1)
                 {
                     invisible = text.Substring(start + startString.Length, end - start - startString.Length);
-                    snig = string.Empty;
+                    wrapped = string.Empty;
                     int j = 0;
                     while (j < invisible.Length)
                     {
                         try
                         {
-                            snig = snig + invisible.Substring(j, 140) + "<br>";
+                            wrapped = wrapped + invisible.Substring(j, 140) + "<br>";
                             j = j + 140;
                         }
                         catch (Exception ex)
                         {
-                            snig = snig + invisible.Substring(j, (invisible.Length - j));
+                            wrapped = wrapped + invisible.Substring(j, (invisible.Length - j));
                             j = j + 140;
                         }
                     }
-                    strNigNomer = strNigNomer.Replace(startString + text.Substring(start + startString.Length, end - start - startString.Length) + endString, startString + snig + endString);
+                    strFormatted = strFormatted.Replace(startString + text.Substring(start + startString.Length, end - start - startString.Length) + endString, startString + wrapped + endString);
                     text = text.Substring(end + endString.Length);
                 }
                 else
@@ -1449,7 +1444,7 @@ namespace Sellerex.DataLayer
                     endNow = true;
                 }
             }
-            return strNigNomer;
+            return strFormatted;
         }
         /// <summary>
         /// Extract string in the form of lIst between 2 sub-strings including start and end strings
@@ -1551,7 +1546,7 @@ namespace Sellerex.DataLayer
                 {
                     foreach (string single in strList)
                     {
-                        invisible = invisible.Replace(single.ToString(), "");
+                        invisible = invisible.Replace(single, "");
                     }
                 }
             }
@@ -1573,7 +1568,7 @@ namespace Sellerex.DataLayer
             {
                 case "I":
                     value = (searchNode != null && searchNode.ChildNodes[0].Attributes["Value"] != null) ?
-                            searchNode.ChildNodes[0].Attributes["Value"].Value + " " + searchNode.ChildNodes[0].Attributes["UOM"].Value + "  " + searchNode.Attributes["Name"].Value.ToString()
+                            searchNode.ChildNodes[0].Attributes["Value"].Value + " " + searchNode.ChildNodes[0].Attributes["UOM"].Value + "  " + searchNode.Attributes["Name"].Value
                             : string.Empty;
                     break;
                 case "P":
@@ -1672,7 +1667,7 @@ namespace Sellerex.DataLayer
             {
                 case "I":
                     value = (searchNode != null && searchNode.ChildNodes[0].Attributes["Value"] != null) ?
-                            searchNode.ChildNodes[0].Attributes["Value"].Value + " " + searchNode.ChildNodes[0].Attributes["UOM"].Value + "  " + searchNode.Attributes["Name"].Value.ToString()
+                            searchNode.ChildNodes[0].Attributes["Value"].Value + " " + searchNode.ChildNodes[0].Attributes["UOM"].Value + "  " + searchNode.Attributes["Name"].Value
                             : string.Empty;
                     break;
                 case "P":
@@ -2469,7 +2464,7 @@ namespace Sellerex.DataLayer
                 flag = true;
                 for (int j = 0; j < xP.Count; j++)
                 {
-                    if (del.INPUT_ID.ToString() == xP[j].nodeName.ToString())
+                    if (del.INPUT_ID == xP[j].nodeName)
                     {
                         flag = false;
                         break;
