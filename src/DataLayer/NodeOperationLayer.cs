@@ -55,11 +55,11 @@ namespace Sellerex.DataLayer
                 //---(1) If Object is Operation, delete the operation and its processes recursively---
                 if (Node.Name == "ManufacturingOperation")
                 {
-                    for (int iOuter = 0; iOuter < Node.ChildNodes.Count; iOuter--, iOuter++)
+                    while (Node.ChildNodes.Count > 0)
                     {
 
                         XmlNode InnerNode = Node.ChildNodes[Node.ChildNodes.Count - 1];
-                        for (int iInner = 0; iInner < InnerNode.ChildNodes.Count; iInner--, iInner++)
+                        while (InnerNode.ChildNodes.Count > 0)
                         {
                             deleteProcess(InnerNode.ChildNodes[InnerNode.ChildNodes.Count - 1].Attributes["PLM_STAGE_ID"].Value);
                         }
@@ -74,7 +74,7 @@ namespace Sellerex.DataLayer
                     {
                         flag = false;
                     }
-                    for (int i = 0; i < Node.ChildNodes.Count; i--, i++)
+                    while (Node.ChildNodes.Count > 0)
                     {
                         deleteProcess(Node.ChildNodes[Node.ChildNodes.Count - 1].Attributes["PLM_STAGE_ID"].Value);
 
@@ -395,7 +395,7 @@ namespace Sellerex.DataLayer
         /// <returns></returns>
         public static string moveNode(string PLM_STAGE_ID, string Direction)
         {
-            List<XmlNode> param = new List<XmlNode>();
+            List<XmlNode> clonedNodes = new List<XmlNode>();
             XmlNodeList BomXmlNd = null;
             XmlNodeList OutputXmNd = null;
             XmlNodeList InputXmNd = null;
@@ -403,16 +403,16 @@ namespace Sellerex.DataLayer
             List<XmlNode> outputNew = new List<XmlNode>();
             List<XmlNode> inputNew = new List<XmlNode>();
 
-            XmlNode nd2 = null;
+            XmlNode lowerNode = null;
             XmlNode node = null;
-            XmlNode nodes2 = null;
+            XmlNode upperNode = null;
             XmlNode clonedNode = null;
             string stageID1 = string.Empty;
             string stageID2 = string.Empty;
             string returnstring = string.Empty;
             string Result = "Failure";
 
-            string[] exceededst = null;
+            string[] materialStageIDs = null;
 
             int childPosition = 0;
             int childPosition1 = 0;
@@ -425,45 +425,45 @@ namespace Sellerex.DataLayer
                 string othPLMStageID = string.Empty;
                 if (Direction == "UP")
                 {
-                    nd2 = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(PLM_STAGE_ID) + "]");
-                    childPosition1 = Convert.ToInt16(PLM_STAGE_ID.Split('.').Last().ToString());
+                    lowerNode = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(PLM_STAGE_ID) + "]");
+                    childPosition1 = Convert.ToInt16(PLM_STAGE_ID.Split('.').Last());
                     childPosition1--;
                     othPLMStageID = PLM_STAGE_ID.Substring(0, PLM_STAGE_ID.LastIndexOf('.')) + "." + childPosition1.ToString();
-                    nodes2 = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]");
+                    upperNode = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]");
                 }
                 else
                 {
-                    nodes2 = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(PLM_STAGE_ID) + "]");
-                    childPosition1 = Convert.ToInt16(PLM_STAGE_ID.Split('.').Last().ToString());
+                    upperNode = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(PLM_STAGE_ID) + "]");
+                    childPosition1 = Convert.ToInt16(PLM_STAGE_ID.Split('.').Last());
                     childPosition1++;
                     othPLMStageID = PLM_STAGE_ID.Substring(0, PLM_STAGE_ID.LastIndexOf('.')) + "." + childPosition1.ToString();
-                    nd2 = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]");
+                    lowerNode = Data.xDoc.SelectSingleNode("//*[@PLM_STAGE_ID=" + XPathLiteral(othPLMStageID) + "]");
                 }
-                node = nodes2.ParentNode;
-                if (nd2 != null)
+                node = upperNode.ParentNode;
+                if (lowerNode != null)
                 {
                     if (childPosition1 != 0 && childPosition1 <= node.ChildNodes.Count)
                     {
-                        stageID1 = nodes2.Attributes["STAGE_ID"].Value;
-                        stageID2 = nd2.Attributes["STAGE_ID"].Value;
-                        clonedNode = nd2.CloneNode(true);
+                        stageID1 = upperNode.Attributes["STAGE_ID"].Value;
+                        stageID2 = lowerNode.Attributes["STAGE_ID"].Value;
+                        clonedNode = lowerNode.CloneNode(true);
                         foreach (XmlNode param1 in clonedNode.ChildNodes)
                         {
                             if (param1.Attributes["Name"] != null && param1.Attributes["Name"].Value != "" && param1.Attributes["Name"].Value == "OP_I_MFR_INPUT_MATERIALS_STAGE_ID")
                             {
-                                exceededst = param1.Attributes["Value"] != null && param1.Attributes["Value"].Value != "" ? param1.Attributes["Value"].Value.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries) : null;
-                                if (exceededst != null)
+                                materialStageIDs = param1.Attributes["Value"] != null && param1.Attributes["Value"].Value != "" ? param1.Attributes["Value"].Value.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries) : null;
+                                if (materialStageIDs != null)
                                 {
-                                    for (int i = 0; i < exceededst.Length; i++)
+                                    for (int i = 0; i < materialStageIDs.Length; i++)
                                     {
-                                        exceededst[i] = stageID1;
+                                        materialStageIDs[i] = stageID1;
                                     }
-                                    param1.Attributes["Value"].Value = string.Join(",", exceededst);
+                                    param1.Attributes["Value"].Value = string.Join(",", materialStageIDs);
                                 }
 
                             }
                         }
-                        param.Add(clonedNode);
+                        clonedNodes.Add(clonedNode);
                         foreach (XmlNode bomItem in BomXmlNd[0].ChildNodes)
                         {
                             XmlNode cloned = bomItem.CloneNode(true);
@@ -478,24 +478,24 @@ namespace Sellerex.DataLayer
                         }
                         childPosition = 0;
                         childPosition1 = 0;
-                        clonedNode = nodes2.CloneNode(true);
+                        clonedNode = upperNode.CloneNode(true);
                         foreach (XmlNode param1 in clonedNode.ChildNodes)
                         {
                             if (param1.Attributes["Name"] != null && param1.Attributes["Name"].Value != "" && param1.Attributes["Name"].Value == "OP_I_MFR_INPUT_MATERIALS_STAGE_ID")
                             {
-                                exceededst = param1.Attributes["Value"] != null && param1.Attributes["Value"].Value != "" ? param1.Attributes["Value"].Value.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries) : null;
-                                if (exceededst != null)
+                                materialStageIDs = param1.Attributes["Value"] != null && param1.Attributes["Value"].Value != "" ? param1.Attributes["Value"].Value.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries) : null;
+                                if (materialStageIDs != null)
                                 {
-                                    for (int i = 0; i < exceededst.Length; i++)
+                                    for (int i = 0; i < materialStageIDs.Length; i++)
                                     {
-                                        exceededst[i] = stageID2;
+                                        materialStageIDs[i] = stageID2;
                                     }
-                                    param1.Attributes["Value"].Value = string.Join(",", exceededst);
+                                    param1.Attributes["Value"].Value = string.Join(",", materialStageIDs);
                                 }
 
                             }
                         }
-                        param.Add(clonedNode);
+                        clonedNodes.Add(clonedNode);
                        foreach (XmlNode bomItem in BomXmlNd[0].ChildNodes)
                         {
                             XmlNode cloned = bomItem.CloneNode(true);
@@ -570,10 +570,10 @@ namespace Sellerex.DataLayer
                             }
                         }
 
-                        node.InsertBefore(param[0], nodes2);
-                        node.InsertAfter(param[1], nodes2);
-                        node.RemoveChild(nodes2);
-                        node.RemoveChild(nd2);
+                        node.InsertBefore(clonedNodes[0], upperNode);
+                        node.InsertAfter(clonedNodes[1], upperNode);
+                        node.RemoveChild(upperNode);
+                        node.RemoveChild(lowerNode);
                         
                         foreach (XmlNode newBomItem in BOMnew)
                         {
@@ -740,7 +740,7 @@ namespace Sellerex.DataLayer
                             writer.WriteAttributeString("Description", inpt.Attributes["Description"].Value);
                             writer.WriteAttributeString("FuncCategory", inpt.Attributes["FuncCategory"].Value);
                             writer.WriteAttributeString("Type", inpt.Attributes["Type"].Value);
-                            writer.WriteAttributeString("IIGListed", Convert.ToString(inpt.Attributes["IIGListed"].Value));
+                            writer.WriteAttributeString("IIGListed", inpt.Attributes["IIGListed"].Value);
                             writer.WriteAttributeString("AlternateGroup", inpt.Attributes["AlternateGroup"].Value);
                             writer.WriteAttributeString("Priority", inpt.Attributes["Priority"].Value);
                             writer.WriteAttributeString("PriorityText", inpt.Attributes["PriorityText"].Value);
@@ -818,7 +818,7 @@ namespace Sellerex.DataLayer
                         for (int i = 0; inputRefArray != null && i < inputRefArray.Length; i++)
                         {
                             
-                            param.InnerText = (param.InnerText != null && param.InnerText != string.Empty && param.InnerText != "")? param.InnerText.Replace(inputRefArray[i].ToString(), stageIdArray[i].ToString()) : "";
+                            param.InnerText = (param.InnerText != null && param.InnerText != string.Empty && param.InnerText != "")? param.InnerText.Replace(inputRefArray[i], stageIdArray[i].ToString()) : "";
                         }
 
 
@@ -826,14 +826,14 @@ namespace Sellerex.DataLayer
                     if (param.Name == "Parameter" && param.Attributes["Name"].Value == "OP_I_MFR_INPUT_MATERIALS_STAGE_ID")
                     {
                         inputStageID = param.Attributes["Value"].Value;
-                        string[] exceededst = param.Attributes["Value"].Value.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                        if (exceededst != null && exceededst.Length > 0)
+                        string[] materialStageIDs = param.Attributes["Value"].Value.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        if (materialStageIDs != null && materialStageIDs.Length > 0)
                         {
-                            for (int i = 0; i < exceededst.Length; i++)
+                            for (int i = 0; i < materialStageIDs.Length; i++)
                             {
-                                exceededst[i] = copyStageID.ToString();
+                                materialStageIDs[i] = copyStageID.ToString();
                             }
-                            inputStageID = string.Join(",", exceededst);
+                            inputStageID = string.Join(",", materialStageIDs);
                             param.Attributes["Value"].Value = inputStageID;
                         }
 
