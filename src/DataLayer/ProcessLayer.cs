@@ -60,7 +60,7 @@ namespace Sellerex.DataLayer
                     if (xnode1.Name == "ProcessDetails")
                     {
                         rootNode.textBx1 = HttpUtility.HtmlDecode(xnode1.InnerText);
-                        rootNode.textBx2 = (Data.ExtractFromString(xnode1.InnerText)).ToString();
+                        rootNode.textBx2 = Data.ExtractFromString(xnode1.InnerText);
                         rootNode.textBx1 = rootNode.textBx1.Replace("<br>", Environment.NewLine);
                         rootNode.textBx2 = HttpUtility.HtmlDecode(rootNode.textBx2.Replace("<br>", Environment.NewLine));
                     }
@@ -113,18 +113,18 @@ namespace Sellerex.DataLayer
                 }
                 for (var i = 0; i < eqpDiff; i++)
                 {
-                    var inp = new Equipment();
-                    rootNode.Eqps.Add(inp);
+                    var eqp = new Equipment();
+                    rootNode.Eqps.Add(eqp);
                 }
                 for (var i = 0; i < paramDiff; i++)
                 {
-                    var inp = new Parameter();
-                    rootNode.Params.Add(inp);
+                    var param = new Parameter();
+                    rootNode.Params.Add(param);
                 }
                 for (var i = 0; i < outDiff; i++)
                 {
-                    var inp = new Output();
-                    rootNode.Outs.Add(inp);
+                    var output = new Output();
+                    rootNode.Outs.Add(output);
                 }
 
             }
@@ -204,8 +204,7 @@ namespace Sellerex.DataLayer
                 }
 
 
-                var deleteType = delObj.type;
-                switch (deleteType)
+                switch (delObj.type)
                 {
                     case "Inputs":
                     case "Output":
@@ -769,11 +768,11 @@ namespace Sellerex.DataLayer
                 if (xNode5 != null)
                 {
                     
-                    IEnumerable < string> Eqps1 = Data.ExtractFromString(xprocInfo.textBx1, "<<", ">>");
-                    Eqps1 = Eqps1.Distinct().ToList();
-                    if (Eqps1 != null && Eqps1.Count() > 0)
+                    IEnumerable<string> refIds = Data.ExtractFromString(xprocInfo.textBx1, "<<", ">>");
+                    refIds = refIds.Distinct().ToList();
+                    if (refIds != null && refIds.Count() > 0)
                     {
-                        foreach (string input in Eqps1)
+                        foreach (string input in refIds)
                         {
                             switch (input.Substring(0, 1))
                             {
@@ -908,12 +907,10 @@ namespace Sellerex.DataLayer
             }
             else
             {
-                var output1 = Task.Run(async () =>
+                return Task.Run(async () =>
                 {
-                    string op1 = await Agile.callAgile(type, "UploadExcel");
-                    return op1;
+                    return await Agile.callAgile(type, "UploadExcel");
                 }).Result;
-                return output1;
             }
             return output;
         }
@@ -953,9 +950,7 @@ namespace Sellerex.DataLayer
 
         public static string getUOMListData()
         {
-            var output = Data.getUOMList();
-            
-            return output;
+            return Data.getUOMList();
         }
 
         public static void deleteOutputRef(string outputID, string type)
@@ -969,8 +964,7 @@ namespace Sellerex.DataLayer
                     {
                         if (childNode.Name == "ProcessDetails")
                         {
-                            var test1 = Data.ExtractDeleteFromString(childNode.InnerText, "<<", ">>",outputID);
-                            childNode.InnerText = test1;
+                            childNode.InnerText = Data.ExtractDeleteFromString(childNode.InnerText, "<<", ">>",outputID);
                         }
                     }
                 }
@@ -998,8 +992,7 @@ namespace Sellerex.DataLayer
                         {
                             if (childNode.Name == "ProcessDetails")
                             {
-                                var test1 = Data.ExtractDeleteFromString(childNode.InnerText, "<<", ">>", ID);
-                                childNode.InnerText = test1;
+                                childNode.InnerText = Data.ExtractDeleteFromString(childNode.InnerText, "<<", ">>", ID);
                             }
                         }
                     }
