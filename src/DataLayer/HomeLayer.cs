@@ -100,7 +100,6 @@ namespace Sellerex.DataLayer
                             Data.UserName = "DemoUser";
                         }
 
-                        Data.ViewMode = Data.ViewMode;
                         Data.convertXML();
                         Data.WriteHeaders();
                         Data.loadXML();
@@ -704,13 +703,13 @@ namespace Sellerex.DataLayer
                 if (_UserDetails != null)
                 {
                     
-                    string URL1 = string.Format("MFR_NO={0}&UserName={1}", _UserDetails.MFR_NO, _UserDetails.UserName);
+                    string param = string.Format("MFR_NO={0}&UserName={1}", _UserDetails.MFR_NO, _UserDetails.UserName);
                     string result = System.Threading.Tasks.Task.Run(async () =>
                     {
-                        string res = await Agile.callAgile( URL1, "UploadExcel");
+                        string res = await Agile.callAgile( param, "UploadExcel");
                         return res;
                     }).Result;
-                    _result = result.ToString();
+                    _result = result;
                 }
             }
             catch (Exception ex)
