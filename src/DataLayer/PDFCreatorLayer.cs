@@ -61,7 +61,6 @@ namespace Sellerex.DataLayer
                 obj.prodInfo.prodCode.Name = node[0].Attributes["Name"].Value;
                 obj.prodInfo.prodCode.Description = node[0].Attributes["Description"].Value;
                 obj.prodInfo.prodCode.value = Data.MFRTitle.Split(':').First();
-                obj.prodInfo.prodCode.value = obj.prodInfo.prodCode.value.Replace("<br>", "<br>");
 
             }
 
@@ -70,21 +69,18 @@ namespace Sellerex.DataLayer
             obj.prodInfo.prodName.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.prodName.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.prodName.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.prodName.value = obj.prodInfo.prodName.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("BatchSize");
             obj.prodInfo.batchSize = new BatchSize();
             obj.prodInfo.batchSize.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.batchSize.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.batchSize.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.batchSize.value = obj.prodInfo.batchSize.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("ProductDescription");
             obj.prodInfo.prodDesc = new ProductDescription();
             obj.prodInfo.prodDesc.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.prodDesc.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.prodDesc.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.prodDesc.value = obj.prodInfo.prodDesc.value.Replace("<br>", "<br>");
             obj.prodInfo.prodDesc.value = Data.htmlDecode(obj.prodInfo.prodDesc.value);
 
 
@@ -93,7 +89,6 @@ namespace Sellerex.DataLayer
             obj.prodInfo.labelClaim.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.labelClaim.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.labelClaim.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.labelClaim.value = obj.prodInfo.labelClaim.value.Replace("<br>", "<br>");
             obj.prodInfo.labelClaim.value = Data.htmlDecode(obj.prodInfo.labelClaim.value);
             node = doc.GetElementsByTagName("Shelflife");
             obj.prodInfo.shelfLife = new Shelflife();
@@ -103,35 +98,30 @@ namespace Sellerex.DataLayer
                                node[0].Attributes["Value"].Value != "NA" &&
                                node[0].Attributes["Value"].Value.Trim() != "") ?
                               Convert.ToInt32(node[0].Attributes["Value"].Value.Split('.').First()).ToString() : "NA";
-            obj.prodInfo.shelfLife.value = obj.prodInfo.shelfLife.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("StorageCondition");
             obj.prodInfo.stageCond = new StorageCondition();
             obj.prodInfo.stageCond.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.stageCond.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.stageCond.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.stageCond.value = obj.prodInfo.stageCond.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("PrimaryPackaging");
             obj.prodInfo.priPackage = new PrimaryPackaging();
             obj.prodInfo.priPackage.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.priPackage.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.priPackage.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.priPackage.value = obj.prodInfo.priPackage.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("PharmacopoeialReference");
             obj.prodInfo.phramaCo = new PharmacopoeialReference();
             obj.prodInfo.phramaCo.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.phramaCo.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.phramaCo.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.phramaCo.value = obj.prodInfo.phramaCo.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("Calculation");
             obj.prodInfo.calc = new Calculation();
             obj.prodInfo.calc.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.calc.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.calc.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.calc.value = obj.prodInfo.calc.value.Replace("<br>", "<br>");
             obj.prodInfo.calc.value = Data.htmlDecode(obj.prodInfo.calc.value);
 
             node = doc.GetElementsByTagName("Precautions");
@@ -139,35 +129,30 @@ namespace Sellerex.DataLayer
             obj.prodInfo.preCaution.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.preCaution.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.preCaution.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.preCaution.value = obj.prodInfo.preCaution.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("Utilities");
             obj.prodInfo.utility = new Utilities();
             obj.prodInfo.utility.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.utility.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.utility.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.utility.value = obj.prodInfo.utility.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("Accessories");
             obj.prodInfo.accessories = new Accessories();
             obj.prodInfo.accessories.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.accessories.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.accessories.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.accessories.value = obj.prodInfo.accessories.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("ProductSpecificInstructions");
             obj.prodInfo.prodSpecific = new ProductSpecificInstructions();
             obj.prodInfo.prodSpecific.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.prodSpecific.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.prodSpecific.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.prodSpecific.value = obj.prodInfo.prodSpecific.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("Remarks");
             obj.prodInfo.remarks = new Remarks();
             obj.prodInfo.remarks.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.remarks.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.remarks.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.remarks.value = obj.prodInfo.remarks.value.Replace("<br>", "<br>");
             obj.prodInfo.remarks.value = Data.htmlDecode(obj.prodInfo.remarks.value);
 
             node = doc.GetElementsByTagName("HoldTimeRecomendation");
@@ -175,14 +160,12 @@ namespace Sellerex.DataLayer
             obj.prodInfo.hTRecomnd.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.hTRecomnd.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.hTRecomnd.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.hTRecomnd.value = obj.prodInfo.hTRecomnd.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("ProposedYield");
             obj.prodInfo.propYield = new ProposedYield();
             obj.prodInfo.propYield.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.propYield.Description = node[0].Attributes["Description"].Value;
             obj.prodInfo.propYield.value = node[0].Attributes["Value"].Value;
-            obj.prodInfo.propYield.value = obj.prodInfo.propYield.value.Replace("<br>", "<br>");
 
             node = doc.GetElementsByTagName("SpecialInstruction");
             obj.prodInfo.splIinst = new SpecialInstructions();
@@ -192,7 +175,6 @@ namespace Sellerex.DataLayer
                 SpecialInstruction specialInstruction = new SpecialInstruction();
                 specialInstruction.Id = item.Attributes["Id"].Value;
                 specialInstruction.Text = item.Attributes["Text"].Value;
-                specialInstruction.Text = specialInstruction.Text.Replace("<br>", "<br>");
                 obj.prodInfo.splIinst.SIlist.Add(specialInstruction);
             }
 
@@ -201,7 +183,6 @@ namespace Sellerex.DataLayer
             obj.prodInfo.plantName.Name = node[0].Attributes["Name"].Value;
             obj.prodInfo.plantName.value = node[0].Attributes["Value"].Value;
             obj.prodInfo.plantName.Description = node[0].Attributes["Description"].Value;
-            obj.prodInfo.plantName.value = obj.prodInfo.plantName.value.Replace("<br>", "<br>");
 
             //Change History and Revision Number
             if (Path != null && Path != "" && Path != string.Empty)
@@ -434,11 +415,11 @@ namespace Sellerex.DataLayer
 
                                 if (Path != null && Path != "" && Path != string.Empty)
                                 {
-                                    xProc.textBx1 = Data.ExtractProcessDetails(itemz.InnerText.Replace("<br>", "<br>"), itemz.ParentNode.Attributes["PLM_STAGE_ID"].Value, doc);
+                                    xProc.textBx1 = Data.ExtractProcessDetails(itemz.InnerText, itemz.ParentNode.Attributes["PLM_STAGE_ID"].Value, doc);
                                 }
                                 else
                                 {
-                                    xProc.textBx1 = Data.ExtractProcessDetails(itemz.InnerText.Replace("<br>", "<br>"), itemz.ParentNode.Attributes["PLM_STAGE_ID"].Value, null);
+                                    xProc.textBx1 = Data.ExtractProcessDetails(itemz.InnerText, itemz.ParentNode.Attributes["PLM_STAGE_ID"].Value, null);
                                 }
                                 xProc.textBx1 = xProc.textBx1.Contains("OP_I_MFR_") ? xProc.textBx1.Replace("OP_I_MFR_", "") : xProc.textBx1;
 
@@ -452,13 +433,13 @@ namespace Sellerex.DataLayer
                                     {
                                         foreach (var id in inpIds)
                                         {
-                                            XmlNodeList node2 = doc.GetElementsByTagName("Inputs");
-                                            foreach (XmlNode item10 in node2[0].ChildNodes)
+                                            XmlNodeList inputsList = doc.GetElementsByTagName("Inputs");
+                                            foreach (XmlNode inputNode in inputsList[0].ChildNodes)
                                             {
-                                                if (item10.Attributes["Id"].Value == id)
+                                                if (inputNode.Attributes["Id"].Value == id)
                                                 {
                                                     Models.Input inp = new Models.Input();
-                                                    inp.Name = item10.Attributes["Name"].Value;
+                                                    inp.Name = inputNode.Attributes["Name"].Value;
 
                                                 }
                                             }
@@ -518,13 +499,13 @@ namespace Sellerex.DataLayer
                                 {
                                     foreach (var id in inpIds)
                                     {
-                                        XmlNodeList node2 = doc.GetElementsByTagName("Inputs");
-                                        foreach (XmlNode item10 in node2[0].ChildNodes)
+                                        XmlNodeList inputsList = doc.GetElementsByTagName("Inputs");
+                                        foreach (XmlNode inputNode in inputsList[0].ChildNodes)
                                         {
-                                            if (item10.Attributes["Id"].Value == id)
+                                            if (inputNode.Attributes["Id"].Value == id)
                                             {
                                                 Models.Input inp = new Models.Input();
-                                                inp.Name = item10.Attributes["Name"].Value;
+                                                inp.Name = inputNode.Attributes["Name"].Value;
                                                 pdfschem.Inps.Add(inp);
                                             }
                                         }
@@ -560,8 +541,7 @@ namespace Sellerex.DataLayer
                 {
                     i.InprocessControls = Data.replaceBR(i.InprocessControls);
                     string[] words = i.InprocessControls.Trim().Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries).Distinct().ToArray();
-                    string result = String.Join(",\n", words);
-                    i.InprocessControls = result;
+                    i.InprocessControls = String.Join(",\n", words);
 
                 }
 
@@ -601,9 +581,9 @@ namespace Sellerex.DataLayer
             datapreview = Data.ExtractDeleteFromString(JsonConvert.DeserializeObject(htmlContent).ToString(), "<footerdiv>", "</footerdiv>");
             datapreview = Data.ExtractDeleteFromString(datapreview, "<headerdiv>", "</headerdiv>");
 
-            File.WriteAllText(Data.folderPath + Data.MFR_NO + "/MFR-Header.html", ExtractedHeader[0].ToString());
-            File.WriteAllText(Data.folderPath + Data.MFR_NO + "/MFR-Footer.html", ExtractedFooter[0].ToString());
-            File.WriteAllText(Data.folderPath + Data.MFR_NO + "/MFR.html", datapreview.ToString());
+            File.WriteAllText(Data.folderPath + Data.MFR_NO + "/MFR-Header.html", ExtractedHeader[0]);
+            File.WriteAllText(Data.folderPath + Data.MFR_NO + "/MFR-Footer.html", ExtractedFooter[0]);
+            File.WriteAllText(Data.folderPath + Data.MFR_NO + "/MFR.html", datapreview);
         }
     }
 }

@@ -674,8 +674,7 @@ namespace Sellerex.DataLayer
                 String Param = "Path=" + Path + "&FileName=" + FileName;
                 var output1 = Task.Run(async () =>
                 {
-                    var h = await callAgile(Param, "PDFService");
-                    return h;
+                    return await callAgile(Param, "PDFService");
                 }).Result;
 
                 return (output1);
