@@ -14,22 +14,22 @@ namespace Sellerex.DataLayer
 
         public static FileContentResult getPDF(string FolderName)
         {
-            string content = FolderName.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries)[1];
-            string content1 = FolderName.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries)[2];
+            string rootFolder = FolderName.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries)[1];
+            string fileName = FolderName.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries)[2];
             FolderName = FolderName.Split(new string[] { "||" }, StringSplitOptions.RemoveEmptyEntries)[0];
-            PDFViewer pDFViewer = new PDFViewer();
+            PDFViewer pdfViewer = new PDFViewer();
             AgileProductInfo productObj = null;
-            productObj = JsonConvert.DeserializeObject<AgileProductInfo>(File.ReadAllText(content + FolderName + "/details_info.json"));
+            productObj = JsonConvert.DeserializeObject<AgileProductInfo>(File.ReadAllText(rootFolder + FolderName + "/details_info.json"));
             Byte[] bytes = null;
             if (productObj.Status != "Complete")
             {
-                pDFViewer.fileName = string.Format("data:application/pdf;base64,{0}", Convert.ToBase64String(System.IO.File.ReadAllBytes(content + FolderName + "/" + content1 + "_Draft.pdf")));
-                bytes = System.IO.File.ReadAllBytes(content + FolderName + "/" + content1 + "_Draft.pdf");
+                pdfViewer.fileName = string.Format("data:application/pdf;base64,{0}", Convert.ToBase64String(System.IO.File.ReadAllBytes(rootFolder + FolderName + "/" + fileName + "_Draft.pdf")));
+                bytes = System.IO.File.ReadAllBytes(rootFolder + FolderName + "/" + fileName + "_Draft.pdf");
             }
             else
             {
-                pDFViewer.fileName = string.Format("data:application/pdf;base64,{0}", Convert.ToBase64String(System.IO.File.ReadAllBytes(content + FolderName + "/" + content1 + "_Final.pdf")));
-                bytes = System.IO.File.ReadAllBytes(content + FolderName + "/" + content1 + "_Final.pdf");
+                pdfViewer.fileName = string.Format("data:application/pdf;base64,{0}", Convert.ToBase64String(System.IO.File.ReadAllBytes(rootFolder + FolderName + "/" + fileName + "_Final.pdf")));
+                bytes = System.IO.File.ReadAllBytes(rootFolder + FolderName + "/" + fileName + "_Final.pdf");
             }
             return new FileContentResult(bytes, "application/pdf");
         }
@@ -62,10 +62,9 @@ namespace Sellerex.DataLayer
                     string Param = "MFR_NO=" + AUTH.MFR_NO + "&UserName=" + AUTH.UserName;
                     var result = Task.Run<string>(async () =>
                     {
-                        string res = await Agile.callAgile(Param, "UploadPDF");
-                        return res;
+                        return await Agile.callAgile(Param, "UploadPDF");
                     }).Result;
-                    return result.ToString();
+                    return result;
                 }
             }
             catch (Exception e)
