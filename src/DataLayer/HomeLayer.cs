@@ -90,7 +90,7 @@ namespace Sellerex.DataLayer
                         {
                             Data.MFR_NO = MFR_NUM;
                             Data.fileName = Data.folderPath + Data.MFR_NO.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries).First() + "/MFR.xml";
-                            UserName = _UserDetails.UserName;
+                            Data.UserName = _UserDetails.UserName;
                             Data.ViewMode = true;
                         }
                         else

@@ -171,7 +171,7 @@ namespace Sellerex.DataLayer
             XmlNodeList xnLst1 = Data.xDoc.GetElementsByTagName("Outputs");
 
             //4. Delete the Outputs, wrt Process being deleted:
-            foreach (XmlNode otput1 in xnLst1[0].ChildNodes)
+            foreach (XmlNode otput1 in xnLst1[0].ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (otput1.Attributes["STAGE_ID"] != null && otput1.Attributes["STAGE_ID"].Value == NodeStageID)
                 {

@@ -101,10 +101,10 @@ namespace Sellerex.DataLayer
                 rootNode.Inps = Data.getInputList();
                 rootNode.Outs = Data.getOutpuList();
                 rootNode.Outs1 = Data.getOutpuListSelected();
-                var inpDiff = Math.Abs(rootNode.Inps.Count - 20);
-                var eqpDiff = Math.Abs(rootNode.Eqps.Count - 20);
-                var paramDiff = Math.Abs(rootNode.Params.Count - 20);
-                var outDiff = Math.Abs(rootNode.Outs.Count - 20);
+                var inpDiff = Math.Max(20 - rootNode.Inps.Count, 0);
+                var eqpDiff = Math.Max(20 - rootNode.Eqps.Count, 0);
+                var paramDiff = Math.Max(20 - rootNode.Params.Count, 0);
+                var outDiff = Math.Max(20 - rootNode.Outs.Count, 0);
 
                 for (var i = 0; i < inpDiff; i++)
                 {
