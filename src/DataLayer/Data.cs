@@ -350,6 +350,7 @@ namespace Sellerex.DataLayer
                              "DetailsInfoNotFound",
                              x);
                 }
+                throw;
             }
         }
 
@@ -468,6 +469,7 @@ namespace Sellerex.DataLayer
                              "DetailsInfoNotFound",
                              x);
                 }
+                throw;
             }
         }
 
@@ -653,6 +655,7 @@ namespace Sellerex.DataLayer
             catch (Exception ex)
             {
                 Logger.writeException(ex.Message, ex.StackTrace, "");
+                throw;
             }
             #endregion
         }
@@ -684,6 +687,7 @@ namespace Sellerex.DataLayer
             catch (Exception ex)
             {
                 Logger.writeException(ex.Message, ex.StackTrace, "");
+                throw;
             }
             #endregion
         }
@@ -2111,7 +2115,7 @@ namespace Sellerex.DataLayer
                     {
                         if (chld.Attributes["Id"] != null)
                         {
-                            InputMAXID = Convert.ToInt32(chld.Attributes["Id"].Value.Split(new[] { "I0" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault());
+                            InputMAXID = Math.Max(InputMAXID, Convert.ToInt32(chld.Attributes["Id"].Value.Split(new[] { "I0" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault()));
                         }
                     }
                 }
@@ -2120,13 +2124,14 @@ namespace Sellerex.DataLayer
             {
                 if (inputListNodes != null && inputListNodes.Count > 0)
                 {
+                    InputMAXID = 0;
                     foreach (XmlNode inpNode in inputListNodes)
                     {
                         foreach (XmlNode chld in inpNode)
                         {
                             if (chld.Attributes["Id"] != null)
                             {
-                                InputMAXID = Convert.ToInt32(chld.Attributes["Id"].Value.Split(new[] { "I0" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault());
+                                InputMAXID = Math.Max(InputMAXID, Convert.ToInt32(chld.Attributes["Id"].Value.Split(new[] { "I0" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault()));
                             }
                         }
                     }
