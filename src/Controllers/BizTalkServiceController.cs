@@ -462,10 +462,12 @@ namespace Sellerex.Controllers
                 try
                 {
                     mfrack = client.MFRMPRService(MFR);
+                    client.Close();
                     return Json(mfrack, JsonRequestBehavior.AllowGet);
                 }
                 catch (Exception ex)
                 {
+                    client.Abort();
                     StrLog.AppendLine("--------------------------Exception--------------------------");
                     StrLog.AppendLine("-----Failure:" + ex.Message);
                     StrLog.AppendLine("-----StackTrace:" + ex.StackTrace + "-----");
