@@ -71,7 +71,7 @@ namespace Sellerex.DataLayer
             fi.AppendLine("<table style = 'width:100%;font-size:11px;border-collapse:collapse;' class='borderTable pageBreakAuto'>");
             fi.AppendLine(" <tr>");
             fi.AppendLine("<td style = 'text-align: center;width: 65px;height:30px;border:1px solid black;'>");
-            fi.AppendLine(" <img src='./logo_sm.png'");
+            fi.AppendLine(" <img src='./logo_sm.png'/>");
             fi.AppendLine("</td>");
             fi.AppendLine("<td style = 'border:1px solid black;padding:0px'>");
             fi.AppendLine("<div style='width:100%;border-collapse:collapse;text-align:left;display:table' class=''>");
@@ -117,14 +117,14 @@ namespace Sellerex.DataLayer
                             fl.AppendLine(" <tr> ");
                             fl.AppendLine(" <td> " + x.Number + " </td> ");
                             fl.AppendLine("<td style='word-break:break-word;word-wrap:break-word;'> " + x.Description.Replace("\n", "<br>") + " </td> ");
-                            if (PublishPDF.WorkFlowList != null && PublishPDF.WorkFlowList.Count > 0)
+                            if (PublishPDF.WorkFlowList != null && PublishPDF.WorkFlowList.Any(z => z.Status == "Authorised By"))
                             {
                                 foreach(var z in PublishPDF.WorkFlowList)
                                 {
                                     if(z.Status == "Authorised By")
                                     {
                                         fl.AppendLine(" <td> " + z.Time1 + " </td> ");
-
+                                        break;
                                     }
                                 }
             
@@ -460,7 +460,7 @@ namespace Sellerex.DataLayer
                 if (y.InprocessControls != null && y.InprocessControls != "" && y.InprocessControls != String.Empty)
                 {
                     var val = y.InprocessControls.Replace(Environment.NewLine, "<br>").Replace("\n", "<br>");
-                    fl.AppendLine("<td style = 'border:1px solid;word-break:break-all;word-wrap:break-word; padding -left:5px;;width:22%'>" + val + " </td> ");
+                    fl.AppendLine("<td style = 'border:1px solid;word-break:break-all;word-wrap:break-word; padding-left:5px;;width:22%'>" + val + " </td> ");
                 }
                 else
                 {
@@ -680,8 +680,9 @@ namespace Sellerex.DataLayer
                 return (output1);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.writeException(ex.Message, ex.StackTrace, "");
                 output = "Failure";
             }
 
